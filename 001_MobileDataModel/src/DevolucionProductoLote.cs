@@ -1,0 +1,9 @@
+using MobileDataModel.DTO;
+
+namespace MobileDataModel{
+    /// <summary>
+    /// Lot of a returned product, reusing the transferred fields unchanged.
+    /// </summary>
+    public class DevolucionProductoLote : DevolucionProductoLoteDTO{
+    }
+}

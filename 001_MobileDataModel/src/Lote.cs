@@ -1,0 +1,9 @@
+using MobileDataModel.DTO;
+
+namespace MobileDataModel{
+    /// <summary>
+    /// Product lot, reusing the transferred fields unchanged.
+    /// </summary>
+    public class Lote : LoteDTO{
+    }
+}

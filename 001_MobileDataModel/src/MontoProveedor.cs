@@ -1,0 +1,6 @@
+using MobileDataModel.DTO;
+
+namespace MobileDataModel {
+    public class MontoProveedor : FacturaMontoProveedorDTO{
+    }
+}

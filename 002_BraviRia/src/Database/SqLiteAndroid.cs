@@ -1,0 +1,30 @@
+using DorraNex.Database;
+using SQLite.Net;
+using SQLite.Net.Interop;
+using SQLite.Net.Platform.XamarinAndroid;
+using System;
+using System.IO;
+
+namespace BraviRia.Database
+{
+	public class SqLiteAndroid : ISQLite
+	{
+        public SqLiteAndroid ()
+        {
+        }
+
+        /// <summary>
+        /// A new connection is opened on every call against the same file in the app's personal
+        /// folder. The caller owns it and must dispose it.
+        /// </summary>
+        public SQLiteConnection GetConnection()
+        {
+            var dbName = "localdb.db3";
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), dbName);
+            var connection = new SQLiteConnection(new SQLitePlatformAndroidN(), path);
+            return connection;
+
+        }
+
+    }
+}

@@ -1,0 +1,13 @@
+using SQLite.Net;
+
+namespace DorraNex.Database
+{
+    /// <summary>
+    /// Supplies the SQLite connection for local database access.
+    /// </summary>
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+
+}

@@ -1,0 +1,23 @@
+using MobileDataModel.DTO;
+using SQLite.Net.Attributes;
+
+namespace DorraNex.Database
+{
+    /// <summary>
+    /// Payment line of a receipt. ReciboIdLocal must hold the parent's IdLocal; no constraint
+    /// enforces it.
+    /// </summary>
+    public class SccReciboDetFormaPago : ReciboDetFormaPagoDTO
+    {
+        /// <summary>
+        /// Key para evitar duplicidad de registro, declarada como unica ya que es el identity de la tabla
+        /// </summary>
+        [PrimaryKey, AutoIncrement]
+        public int IdLocal { get; set; }
+
+        /// <summary>
+        /// LLave foranea hacia la tabla de recibo, donde se guardaran los datos de la trans
+        /// </summary>
+        public int ReciboIdLocal { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorraNex.Database
+{
+	using MobileDataModel.DTO;
+
+	/// <summary>
+	/// Local table type for ProductoDTO; adds no members of its own.
+	/// </summary>
+	public class TProductoDTO : ProductoDTO
+	{
+
+	}
+}

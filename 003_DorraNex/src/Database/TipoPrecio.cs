@@ -1,0 +1,12 @@
+namespace DorraNex.Database
+{
+    /// <summary>
+    /// Price type record; Id carries the value as received, with no local key of its own.
+    /// </summary>
+    public class TipoPrecio 
+    {
+        public long Id { get; set; }
+        public string Codigo { get; set; }
+        public string Descripcion { get; set; }
+    }
+}
