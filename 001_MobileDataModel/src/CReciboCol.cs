@@ -28,9 +28,9 @@ namespace MobileDataModel {
         /// Either array may be null when the receipt has no lines of that kind.
         /// </summary>
         private CReciboColDocumento[] documentos;
-        private CReciboColPago[] pagos;
+        private CFormaPago[] pagos;
 
-        public CReciboColPago[] Pagos
+        public CFormaPago[] Pagos
         {
             get { return pagos; }
             set { pagos = value; }

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Text;
 
 namespace MobileDataModel {
-    public class HexUtils {
+    public static class HexUtils {
 
         /// <summary>
         /// Encodes bytes as uppercase hex, two characters per byte, for example {0x0A, 0xFF} gives
         /// "0AFF". An empty array gives "".
         /// </summary>
-        public static string ByteArrayToHexString(byte[] byteArray) {
+        public static string ByteArrayToHexString(this byte[] byteArray) {
             if(byteArray.Length == 0) {
                 return "";
             }
@@ -29,7 +29,7 @@ namespace MobileDataModel {
         /// Reads the string two characters at a time, for example "0AFF" gives {0x0A, 0xFF}. Upper
         /// and lower case hex are both accepted.
         /// </summary>
-        public static byte[] HexStringToByteArray(string hexString) {
+        public static byte[] HexStringToByteArray(this string hexString) {
             List<byte> byteArray = new List<byte>();
 
             for(int i = 0; i < hexString.Length / 2; i++) {
