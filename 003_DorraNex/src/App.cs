@@ -1,11 +1,8 @@
 using DorraNex.Database;
-using SQLite.Net;
+using SQLite;
 using Ninject;
 using DorraNex.Service;
 using DorraNex.Sof;
-using Ninject.Modules;
-using DorraNex.AuxObjects;
-using DorraNex.Dto;
 using DorraNex.Utils;
 
 namespace DorraNex

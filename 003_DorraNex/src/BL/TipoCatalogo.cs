@@ -2,9 +2,9 @@ namespace DorraNex.BL
 {
     public enum TipoCatalogo
     {
-        Parametros = 0,
-        Basico = 1,
-        Cliente = 2,
+        Params = 0,
+        Basicos = 1,
+        Clientes = 2,
         Productos = 3,
         Promociones = 4,
         Imagenes = 5,

@@ -1,18 +1,15 @@
-using MobileDataModel.Classes;
 using MobileDataModel.DTO;
 using DorraNex.Database;
 using DorraNex.Service;
 using DorraNex.Sof;
 using DorraNex.Utils;
 using DorraNex.ViewModel;
-using DorraNex.ViewModel.Enums;
 using Ninject;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MobileDataModel.CallContracts;
-using DorraNex.Extensions;
 
 
 namespace DorraNex.BL

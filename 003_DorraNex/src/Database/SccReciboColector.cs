@@ -1,6 +1,6 @@
 using MobileDataModel.DTO;
 
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace DorraNex.Database
 {

@@ -1,5 +1,5 @@
 using MobileDataModel.DTO;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace DorraNex.Database
 {

@@ -1,7 +1,7 @@
 namespace DorraNex.Database
 {
     using MobileDataModel.DTO;
-    using SQLite.Net.Attributes;
+    using SQLite;
 
     /// <summary>
     /// Local order row; IdLocal is the SQLite primary key, assigned by autoincrement on insert.

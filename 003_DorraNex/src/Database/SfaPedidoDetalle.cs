@@ -1,7 +1,7 @@
 namespace DorraNex.Database
 {
 	using MobileDataModel.DTO;
-	using SQLite.Net.Attributes;
+	using SQLite;
 	/// <summary>
 	/// Local order line; its own autoincrement IdLocal stays stable whatever id the server assigns.
 	/// </summary>

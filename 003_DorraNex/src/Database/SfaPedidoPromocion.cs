@@ -1,7 +1,7 @@
 namespace DorraNex.Database
 {
 	using MobileDataModel.DTO;
-	using SQLite.Net.Attributes;
+	using SQLite;
 
 	/// <summary>
 	/// Local order promotion row keyed by its own autoincrement IdLocal.

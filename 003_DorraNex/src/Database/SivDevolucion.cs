@@ -1,7 +1,7 @@
 namespace DorraNex.Database
 {
     using MobileDataModel.DTO;
-    using SQLite.Net.Attributes;
+    using SQLite;
 
     /// <summary>
     /// Local return header; IdLocal is the SQLite key, separate from the server's id.

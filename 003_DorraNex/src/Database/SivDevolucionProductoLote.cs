@@ -1,7 +1,7 @@
 namespace DorraNex.Database
 {
 	using MobileDataModel.DTO;
-	using SQLite.Net.Attributes;
+	using SQLite;
 
 	/// <summary>
 	/// Local lot row for a returned product, keyed by its own autoincrement IdLocal.

@@ -24,6 +24,18 @@ namespace DorraNex.Service
         /// </summary>
         public static string SERVICE_URL = "";
 
+		/// <summary>
+		/// Falls back to the server URL stored in the settings when SERVICE_URL is still empty.
+		/// </summary>
+		public static string GetServiceUrl()
+		{
+			if (string.IsNullOrEmpty(SERVICE_URL))
+			{
+				SERVICE_URL = SettingsBL.GetSettings().UrlServer;
+			}
+			return SERVICE_URL + "/SelridorService.svc";
+		}
+
 		/// <returns>The colector.</returns>
 		/// <param name="delDia">If set to <c>true</c> del dia.</param>
 		/// <param name="deSemana">If set to <c>true</c> de semana.</param>
@@ -32,10 +44,9 @@ namespace DorraNex.Service
 			int fechaInic, int fechaFin)
 		{
 			// Path segments are positional, and the server matches them by order, so the format
-			// indices and the argument list must stay aligned. When Credentials is null, the user
-			// and secret segments format as empty strings.
+			// indices and the argument list must stay aligned.
 			var request = new RestRequest (string.Format ("getPagosColector/{0}/{1}/{2}/{3}/{4}/{5}", 
-				                         AutenticacionBL.Credentials?.UserID, AutenticacionBL.Credentials?.UserSecret, 
+				                         AutenticacionBL.Credentials, 
 				                         delDia, deSemana, deMes, fechaInic, fechaFin), Method.GET);
 
 			// ExecuteRequest returns the raw result, and ToGeneric converts its Data into the
@@ -48,8 +59,8 @@ namespace DorraNex.Service
 		/// <param name="idFactura">Identifier factura.</param>
 		public async Task<GenericListCallResult<CDetalleFactura>> GetDetalleFactura(long idFactura)
 		{
-			var request = new RestRequest (string.Format ("getPagosDetalleFactura/{0}/{1}/{2}", 
-				AutenticacionBL.Credentials?.UserID, AutenticacionBL.Credentials?.UserSecret, 
+			var request = new RestRequest (string.Format ("getPagosDetalleFactura/{0}/{1}", 
+				AutenticacionBL.Credentials, 
 				idFactura), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<CDetalleFactura> ();
@@ -70,9 +81,8 @@ namespace DorraNex.Service
 		{
 			// Booleans format as "True"/"False" in the path. codEstado is inserted unescaped, so a
 			// null value becomes an empty segment.
-			var request = new RestRequest (string.Format ("traerFacturasCliente/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}",
-				                         AutenticacionBL.Credentials?.UserID,
-				                         AutenticacionBL.Credentials?.UserSecret, 
+			var request = new RestRequest (string.Format ("traerFacturasCliente/{0}/{1}/{2}/{3}/{4}/{5}/{6}",
+				                         AutenticacionBL.Credentials,
 				                         idSucursal, fechaInic, fechaFin, mostrarTodasSucursales, soloConSaldo, codEstado), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<FacturaDTO>();
@@ -90,9 +100,8 @@ namespace DorraNex.Service
 		public async Task<GenericListCallResult<CCNotaDebitoDTO>> TraerNotasDebitoCliente (long idSucursal, 
 			int fechaInic, int fechaFin, bool mostrarTodasSucursales, string codEstado)
 		{
-			var request = new RestRequest (string.Format ("traerNotasDebitoCliente/{0}/{1}/{2}/{3}/{4}/{5}/{6}",
-				                         AutenticacionBL.Credentials?.UserID,
-				                         AutenticacionBL.Credentials?.UserSecret, 
+			var request = new RestRequest (string.Format ("traerNotasDebitoCliente/{0}/{1}/{2}/{3}/{4}/{5}",
+				                         AutenticacionBL.Credentials,
 				                         idSucursal, fechaInic, fechaFin, mostrarTodasSucursales, codEstado), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<CCNotaDebitoDTO>();
@@ -110,9 +119,8 @@ namespace DorraNex.Service
 		public async Task<GenericListCallResult<CCNotaCreditoDTO>> TraerNotasCreditoCliente (long idSucursal, 
 			int fechaInic, int fechaFin, bool mostrarTodasSucursales, string codEstado)
 		{
-			var request = new RestRequest (string.Format ("traerNotasCreditoCliente/{0}/{1}/{2}/{3}/{4}/{5}/{6}",
-				AutenticacionBL.Credentials?.UserID,
-				AutenticacionBL.Credentials?.UserSecret,
+			var request = new RestRequest (string.Format ("traerNotasCreditoCliente/{0}/{1}/{2}/{3}/{4}/{5}",
+				AutenticacionBL.Credentials,
 				idSucursal, fechaInic, fechaFin, mostrarTodasSucursales, codEstado), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<CCNotaCreditoDTO>();
@@ -122,9 +130,6 @@ namespace DorraNex.Service
 		/// <param name="NumeroPedido">Número pedido.</param>
         public async Task<DevolucionRequestData> BuscarDevolucionDePedido(long SucursalID, int NumeroPedido, int NumeroFactura)
         {
-            // Here the whole Credentials object is formatted into one segment rather than separate
-            // UserID and UserSecret values. This segment therefore carries whatever the object's
-            // ToString produces.
             var request = new RestRequest(string.Format("buscarDevolucionDePedido/{0}/{1}/{2}/{3}",
                                         AutenticacionBL.Credentials,
                                         SucursalID, NumeroPedido, NumeroFactura), Method.GET);
@@ -150,7 +155,7 @@ namespace DorraNex.Service
 			return (await new RestClient(new Uri(GetServiceUrl())).Execute<CallResult>(request)).Data;
 		}
 
-		public async Task<CallResult> CheckPinExists(string PIN)
+		public async Task<CallResult> CheckDevicePrefix(string PIN)
 		{			
 			// PIN is placed into the path as-is, so characters such as '/' would change the route.
 			var request = new RestRequest(string.Format("checkDevPrefix/{0}", PIN), Method.GET);			
@@ -179,8 +184,8 @@ namespace DorraNex.Service
 
 		public async Task<GenericListCallResult<CVencido>> GetVencidosCliente (long SucursalID)
 		{
-			var request = new RestRequest (string.Format ("getVencidosCliente/{0}/{1}/{2}",
-				AutenticacionBL.Credentials?.UserID, AutenticacionBL.Credentials?.UserSecret,
+			var request = new RestRequest (string.Format ("getVencidosCliente/{0}/{1}",
+				AutenticacionBL.Credentials,
 				SucursalID), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<CVencido>();
@@ -189,9 +194,8 @@ namespace DorraNex.Service
 		public async Task<GenericListCallResult<CCProductoMasComprado>> TraerProductosMasCompradosCliente (long idSucursal, 
 			int fechaInic, int fechaFin)
 		{
-			var request = new RestRequest (string.Format ("traerProductosMasCompradosCliente/{0}/{1}/{2}/{3}/{4}",
-				AutenticacionBL.Credentials?.UserID,
-				AutenticacionBL.Credentials?.UserSecret, 
+			var request = new RestRequest (string.Format ("traerProductosMasCompradosCliente/{0}/{1}/{2}/{3}",
+				AutenticacionBL.Credentials,
 				idSucursal, fechaInic, fechaFin), Method.GET);
 
 			return (await ExecuteRequest (request)).Data.ToGeneric<CCProductoMasComprado>();
@@ -199,9 +203,8 @@ namespace DorraNex.Service
 
 		public async Task<GenericListCallResult<CCPedido>> TraerPedidosCliente(long idSucursal, int fechaInic, int fechaFin, string codEstado)
 		{
-			var request = new RestRequest (string.Format ("traerPedidosCliente/{0}/{1}/{2}/{3}/{4}/{5}",
-				AutenticacionBL.Credentials?.UserID,
-				AutenticacionBL.Credentials?.UserSecret,				
+			var request = new RestRequest (string.Format ("traerPedidosCliente/{0}/{1}/{2}/{3}/{4}",
+				AutenticacionBL.Credentials,
 				idSucursal,
 				fechaInic, fechaFin, codEstado), Method.GET);
 			return (await ExecuteRequest (request)).Data.ToGeneric<CCPedido>();
@@ -213,8 +216,6 @@ namespace DorraNex.Service
 		/// <param name="id">Identificador del pedido.</param>
 		public async Task<GenericListCallResult<PedidoDTO>> AnularPedido(long id)
 		{
-			// The whole Credentials object is formatted into one segment here, as in
-			// BuscarDevolucionDePedido.
 			var request = new RestRequest (string.Format ("anularPedido/{0}/{1}",
 				AutenticacionBL.Credentials, id), Method.GET);
 			return (await ExecuteRequest (request)).Data.ToGeneric<PedidoDTO>();
@@ -230,12 +231,9 @@ namespace DorraNex.Service
 		/// <returns>Objeto de tipo CallResult indicando posibles errores en la llamada al servicio</returns>
 		public async Task<CallResult> EnviarNotifDocNoEnviados(List<SfaPedido> pedidos, List<SccReciboColector> recibos, List<SivDevolucion> devs)
 		{
-			var request = new RestRequest("enviarNotifDocNoEnviados", Method.POST);
-			// The three lists are combined by the Serializer into a single body, so the server
-			// receives pedidos, recibos and devoluciones in one POST.
-			request.AddBody(new Serializer().CreateSerialized(pedidos, recibos, devs));
-
-			return (await new RestClient(new Uri(GetServiceUrl())).Execute<CallResult>(request)).Data;
+			// NotificarDocumentos joins pedidos, recibos and devoluciones into one notice, sent in
+			// one POST.
+			return await NotificarDocumentos(pedidos, recibos, devs);
 		}
 
 		/// <summary>
@@ -254,7 +252,7 @@ namespace DorraNex.Service
 		/// Checks the connection with the server.
 		/// </summary>
 		/// <returns>The connection.</returns>
-		public async Task CheckConnection ()
+		public async Task CheckServiceConnection ()
 		{
 			// The device check runs before any request, so a device with no network fails at once
 			// with a BusinessException and never waits on the 30-second timeout below.

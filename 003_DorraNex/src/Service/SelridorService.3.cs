@@ -18,7 +18,7 @@ namespace DorraNex.Service
         /// Credentials and the seller user are put straight into the URL path. A value containing
         /// "/" would change the route.
         /// </summary>
-        public async Task<GenericListCallResult<ClienteDTO>> GetListaClientesDTO(long SucursalID)
+        public async Task<GenericListCallResult<ClienteDTO>> GetClientes(long SucursalID)
         {
                 RestRequest request = new RestRequest(String.Format("getClientes/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.GET);
                 
@@ -38,7 +38,7 @@ namespace DorraNex.Service
 
         }
 
-        public async Task<GenericListCallResult<CategoriaClienteDTO>> GetCategoriasCliente()
+        public async Task<GenericListCallResult<CategoriaClienteDTO>> GetCategsCliente()
         {
             RestRequest request = new RestRequest(String.Format("getCategsCliente/{0}", AutenticacionBL.Credentials), Method.GET);
 
@@ -47,7 +47,7 @@ namespace DorraNex.Service
 
         }
 
-        public async Task<GenericListCallResult<ClienteDescuentoProveedorDTO>> GetClienteDescuentos(long SucursalID)
+        public async Task<GenericListCallResult<ClienteDescuentoProveedorDTO>> GetDescClientesPorProv(long SucursalID)
         {
             RestRequest request = new RestRequest(String.Format("getDescClientesProv/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.GET);
 
@@ -55,7 +55,7 @@ namespace DorraNex.Service
 
         }
 
-        public async Task<GenericListCallResult<MobileDataModel.Usuario>> GetDatosUsr(String LoginUsuario)
+        public async Task<GenericListCallResult<MobileDataModel.Usuario>> GetDatosUsuario(String LoginUsuario)
         {
             RestRequest request = new RestRequest(String.Format("getDatosUsr/{0}/{1}", AutenticacionBL.Credentials, LoginUsuario), Method.GET);
 
@@ -85,7 +85,7 @@ namespace DorraNex.Service
 
        }
 
-       public async Task<GenericListCallResult<CCobro>> GetColector(bool delDia, bool deSemana, bool deMes, int fechaInic, int fechaFin)
+       public async Task<GenericListCallResult<CCobro>> GetCobroColector(bool delDia, bool deSemana, bool deMes, int fechaInic, int fechaFin)
        {
            // The three period flags are sent as "1"/"0" path segments, ahead of the two integer
            // dates.

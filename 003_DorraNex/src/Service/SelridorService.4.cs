@@ -17,7 +17,7 @@ namespace DorraNex.Service
         /// segment, and uses its own client instead of ExecuteRequest. The raw CallResult comes
         /// back without conversion, so callers read its fields directly.
         /// </summary>
-        public async Task<CallResult> PostDownloadPIN(string PIN)
+        public async Task<CallResult> GetDevicePrefix(string PIN)
         {
             var request = new RestRequest(string.Format("getDevPrefix/{0}/{1}", AutenticacionBL.Credentials, PIN), Method.POST);
             var client = new RestClient(new Uri(GetServiceUrl()));
@@ -25,7 +25,7 @@ namespace DorraNex.Service
             return response.Data;
         }
 
-        public async Task<GenericListCallResult<ProductoEspecialidadDTO>> GetEspecialidadesProdAsync(long ProductoId)
+        public async Task<GenericListCallResult<ProductoEspecialidadDTO>> GetEspecialidadesProductos(long ProductoId)
         {
             // Every request is a POST whose arguments travel only in the URL path, in the order
             // credentials, seller, id. Changing that order or the segment count breaks the route
@@ -41,7 +41,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<ReciboEstadoDTO>> getEstadosRocsAsync(string idsRocs)
+        public async Task<GenericListCallResult<ReciboEstadoDTO>> GetEstadosRocs(string idsRocs)
         {
             // idsRocs goes into the path exactly as given, as one segment after the credentials,
             // with no seller segment. The caller must pass the receipt ids already joined in the
@@ -55,7 +55,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<ExistenciaDTO>> GetExistenciasAsync(long ProductoId)
+        public async Task<GenericListCallResult<ExistenciaDTO>> GetExistencias(long ProductoId)
         {
             var request = new RestRequest(string.Format("getExistencias/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, ProductoId), Method.POST);
             
@@ -66,7 +66,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<FacturaMontoProveedorDTO>> GetFacturasMontosProveedorAsync(long SucursalID)
+        public async Task<GenericListCallResult<FacturaMontoProveedorDTO>> GetFacturaMontosProveedor(long SucursalID)
         {
             var request = new RestRequest(string.Format("getFacturaMtosProv/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.POST);
            
@@ -77,7 +77,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<FacturaPromocionCobroDTO>> GetFacturasPromosCobrosAsync(long SucursalID)
+        public async Task<GenericListCallResult<FacturaPromocionCobroDTO>> GetFacturaPromocionesCobro(long SucursalID)
         {
             var request = new RestRequest(string.Format("getFacturaPromosCobro/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.POST);
             
@@ -88,7 +88,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<FacturaDTO>> GetFacturasAsync(long SucursalID)
+        public async Task<GenericListCallResult<FacturaDTO>> GetFacturasConSaldo(long SucursalID)
         {
             var request = new RestRequest(string.Format("getFacturas/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.POST);
             
@@ -99,7 +99,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<LoteDTO>> GetLotesAsync(long ProductoId)
+        public async Task<GenericListCallResult<LoteDTO>> GetLotes(long ProductoId)
         {
             var request = new RestRequest(string.Format("getLotes/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, ProductoId), Method.POST);
             
@@ -110,7 +110,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<MaxIdsDocumentos>> getMaxIdsAsync()
+        public async Task<GenericListCallResult<MaxIdsDocumentos>> GetMaxIds()
         {
             // The path uses PrefijoIds where the other calls use the seller, so the maximum
             // document numbers come back for this device's ID prefix. PrefijoIds must be set
@@ -124,7 +124,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<GenericListCallResult<NotaClienteDTO>> GetNotasClientesAsync(long SucursalID)
+        public async Task<GenericListCallResult<NotaClienteDTO>> GetNotasClientes(long SucursalID)
         {
             var request = new RestRequest(string.Format("getNotasClientes/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, SucursalID), Method.POST);
             
@@ -135,7 +135,7 @@ namespace DorraNex.Service
             return result;
         }
 
-        public async Task<CallResultFotoProducto> GetFotoProductoAsync(long ProductoId)
+        public async Task<CallResultFotoProducto> GetImagenProducto2(long ProductoId)
         {
             // getFotosProd2 returns a single photo result, while getFotosProd below returns a list
             // of images.
@@ -155,7 +155,7 @@ namespace DorraNex.Service
 
         }
 
-        public async Task<GenericListCallResult<ProductoImagenDTO>> GetFotosProdAsync(long ProductoId)
+        public async Task<GenericListCallResult<ProductoImagenDTO>> GetImagenProducto(long ProductoId)
         {
             var request = new RestRequest(string.Format("getFotosProd/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, ProductoId), Method.POST);
             

@@ -12,6 +12,8 @@ namespace DorraNex.Service
 {
     public partial class SelridorService : ISelridorService
     {
+        private const string REST_SERVICE_GET_PROMOS_COLECTOR_CLIENTES = "getPromosCientes/{0}/{1}";
+
         public async Task<CallResult> GetObservacionesColocacionDevolucion(DevolucionRequestData dev)
         {
             RestRequest request = new RestRequest("getObservacionesDevolucion", Method.POST);
@@ -25,7 +27,7 @@ namespace DorraNex.Service
             return response.Data;
         }
 
-        public async Task<GenericListCallResult<NotaProductoDTO>> GetNotasProducto(long ProductoId)
+        public async Task<GenericListCallResult<NotaProductoDTO>> GetNotasProductos(long ProductoId)
         {
             // Credentials and the seller are placed in the URL path as formatted strings, so any
             // change to how AutenticacionBL exposes them changes every route in this class.
@@ -60,7 +62,7 @@ namespace DorraNex.Service
             return response.Data.ToGeneric<PedidoDTO>();
         } 
 
-        public async Task<GenericListCallResult<PedidoDTO>> GetPedidoByReferenceId(int id)
+        public async Task<GenericListCallResult<PedidoDTO>> GetPedidoByRef(int id)
         {
             // This route looks the order up by reference id rather than by the long id that
             // GetPedido uses.
@@ -83,7 +85,7 @@ namespace DorraNex.Service
             return response.Data.ToGeneric<PromocionDTO>();
         }
 
-        public async Task<GenericListCallResult<ProductoPrecioDTO>> GetProductoPrecios(long ProductoId)
+        public async Task<GenericListCallResult<ProductoPrecioDTO>> GetPrecios(long ProductoId)
         {
             RestRequest request = new RestRequest(String.Format("getPrecios/{0}/{1}/{2}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor, ProductoId));
             var response = await ExecuteRequest(request);
@@ -104,7 +106,7 @@ namespace DorraNex.Service
             return response.Data.ToGeneric<CCNotaDebitoDTO>();
         }
 
-        public async Task<GenericListCallResult<PromoDominioCatClienteDTO>> GetPromosCC()
+        public async Task<GenericListCallResult<PromoDominioCatClienteDTO>> GetPromocionesCatClientes()
         {
             RestRequest request = new RestRequest(String.Format("getPromosCC/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
             var response = await ExecuteRequest(request);

@@ -3,7 +3,6 @@ using MobileDataModel;
 using RestSharp.Portable;
 using RestSharp.Portable.HttpClient;
 using Newtonsoft.Json;
-using DorraNex.Models;
 using System.Net.Http.Headers;
 
 // Servicio para usar el Web Service
@@ -22,7 +21,7 @@ namespace DorraNex.Service
 		/// Obtiene las promos por dominio cliente.
 		/// </summary>
 		/// <returns>The promos dominio cliente async.</returns>
-		public async Task<GenericListCallResult<PromoDominioClienteDTO>> GetPromosDominioClienteAsync()
+		public async Task<GenericListCallResult<PromoDominioClienteDTO>> GetPromocionesClientes()
 		{
 			var dataService = new RestRequest(string.Format(@"getPromosCientes/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
 			var response = await this.ExecuteRequest(dataService);
@@ -33,7 +32,7 @@ namespace DorraNex.Service
 		/// Obtiene las promociones de productos base.
 		/// </summary>
 		/// <returns>The promos p bas async.</returns>
-		public async Task<GenericListCallResult<PromocionProdBaseDTO>> GetPromosPBasAsync()
+		public async Task<GenericListCallResult<PromocionProdBaseDTO>> GetPromocionesProdBase()
 		{
 			var dataService = new RestRequest(string.Format(@"getPromosPB/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
 			var response = await this.ExecuteRequest(dataService);
@@ -44,7 +43,7 @@ namespace DorraNex.Service
 		/// Obtiene las promocioles de productos premio.
 		/// </summary>
 		/// <returns>The promos p premio async.</returns>
-		public async Task<GenericListCallResult<PromocionProdPremioDTO>> GetPromosPPremioAsync()
+		public async Task<GenericListCallResult<PromocionProdPremioDTO>> GetPromocionesProdPremio()
 		{
 			var dataService = new RestRequest(string.Format(@"getPromosPP/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
 			var response = await this.ExecuteRequest(dataService);
@@ -55,7 +54,7 @@ namespace DorraNex.Service
 		/// Obtiene las promociones por dominio tipo cliente.
 		/// </summary>
 		/// <returns>The promos dominio tipo cliente async.</returns>
-		public async Task<GenericListCallResult<PromoDominioTipoClienteDTO>> GetPromosDominioTipoClienteAsync()
+		public async Task<GenericListCallResult<PromoDominioTipoClienteDTO>> GetPromocionesTiposCliente()
 		{
 			var dataService = new RestRequest(string.Format(@"getPromosTC/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
 			var response = await this.ExecuteRequest(dataService);
@@ -66,7 +65,7 @@ namespace DorraNex.Service
 		/// Obtiene las promociones por dominio ubicacion.
 		/// </summary>
 		/// <returns>The promos dominio ubicacion async.</returns>
-		public async Task<GenericListCallResult<PromoDominioUbicacionDTO>> GetPromosDominioUbicacionAsync()
+		public async Task<GenericListCallResult<PromoDominioUbicacionDTO>> GetPromocionesUbicaciones()
 		{
 			var dataService = new RestRequest(string.Format(@"getPromosUbic/{0}/{1}", AutenticacionBL.Credentials, AutenticacionBL.UsuarioVendedor));
 			var response = await this.ExecuteRequest(dataService);
@@ -77,7 +76,7 @@ namespace DorraNex.Service
 		/// Obtiene los datos de proveedores
 		/// </summary>
 		/// <returns>The proveedores async.</returns>
-		public async Task<GenericListCallResult<ProveedorDTO>> GetProveedoresAsync()
+		public async Task<GenericListCallResult<ProveedorDTO>> GetProveedores()
 		{
 			var dataService = new RestRequest(string.Format(@"getProveedores/{0}", AutenticacionBL.Credentials));
 			var response = await this.ExecuteRequest(dataService);
@@ -88,7 +87,7 @@ namespace DorraNex.Service
 		/// obtenemos las tasas de cambio disponibles
 		/// </summary>
 		/// <returns>The tasas async.</returns>
-		public async Task<GenericListCallResult<TasaCambio>> GetTasasAsync()
+		public async Task<GenericListCallResult<TasaCambio>> GetTasasCambio()
 		{
 			var dataService = new RestRequest(string.Format(@"getTasas/{0}", AutenticacionBL.Credentials));
 			var response = await this.ExecuteRequest(dataService);
@@ -99,7 +98,7 @@ namespace DorraNex.Service
 		/// Obtiene los tipos de cliente.
 		/// </summary>
 		/// <returns>The tipos cliente async.</returns>
-		public async Task<GenericListCallResult<TipoClienteDTO>> GetTiposClienteAsync()
+		public async Task<GenericListCallResult<TipoClienteDTO>> GetTiposCliente()
 		{
 			var dataService = new RestRequest(string.Format(@"getTiposCliente/{0}", AutenticacionBL.Credentials));
 			var response = await this.ExecuteRequest(dataService);
@@ -111,7 +110,7 @@ namespace DorraNex.Service
 		/// </summary>
 		/// <returns>The valores cat async.</returns>
 		/// <param name="catName">Cat name.</param>
-		public async Task<GenericListCallResult<ValorCatalogo>> GetValoresCatAsync(String catName)
+		public async Task<GenericListCallResult<ValorCatalogo>> GetValoresCatalogo(String catName)
 		{
 			var dataService = new RestRequest(string.Format(@"getValoresCat/{0}/{1}", AutenticacionBL.Credentials, EscapeSegment(catName)));
 			var response = await this.ExecuteRequest(dataService);
@@ -137,7 +136,7 @@ namespace DorraNex.Service
 		/// <param name="tipo">Tipo.</param>
 		/// <param name="fi">Fi.</param>
 		/// <param name="ff">Ff.</param>
-		public async Task<GenericListCallResult<CVenta>> GetVentasAsync(string tipo, int fi, int ff)
+		public async Task<GenericListCallResult<CVenta>> GetVentasVendedor(string tipo, int fi, int ff)
 		{
 			var dataService = new RestRequest(string.Format("ventas/{0}/{1}/{2}/{3}", AutenticacionBL.Credentials, EscapeSegment(tipo), fi, ff));
 			var response = await this.ExecuteRequest(dataService);
@@ -148,7 +147,7 @@ namespace DorraNex.Service
 		/// Verifica si hay conexion al servidor
 		/// </summary>
 		/// <returns><c>true</c> if s check server connectivity async; otherwise, <c>false</c>.</returns>
-		public async Task<bool> CheckServerConnectivityAsync()
+		public async Task<bool> IsServiceAvailable()
 		{
 			try
 			{
@@ -184,11 +183,6 @@ namespace DorraNex.Service
 			var dataService = new RestRequest(string.Format(@"login/{0}/{1}/{2}", EscapeSegment(CodEmpresa), EscapeSegment(UserName), EscapeSegment(Password)));
 			var response = await this.ExecuteRequest(dataService);
 			return response.Data.ToGeneric<Usuario>();
-		}
-
-		private static string EscapeSegment(string value)
-		{
-			return value == null ? null : Uri.EscapeDataString(value);
 		}
 	}
 }

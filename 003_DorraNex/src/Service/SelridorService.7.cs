@@ -3,8 +3,6 @@ using System;
 using System.Threading.Tasks;
 using RestSharp.Portable.HttpClient;
 using RestSharp.Portable;
-using RestSharp.Portable.Authenticators;
-using RestSharp.Portable.Deserializers;
 using MobileDataModel;
 using MobileDataModel.DTO;
 
@@ -22,7 +20,7 @@ namespace DorraNex.Service
         /// Signs in through path segments only; the returned list holds the user data. Each value
         /// is escaped so a slash or reserved character cannot split the route.
         /// </summary>
-        public async Task<GenericListCallResult<Usuario>> Login(string CodEmpresa, string UserName, string Password)
+        public async Task<GenericListCallResult<Usuario>> LoginUser(string CodEmpresa, string UserName, string Password)
         {
             var request = new RestRequest(string.Format("login/{0}/{1}/{2}", EscapeSegment(CodEmpresa),
                                                         EscapeSegment(UserName), EscapeSegment(Password)));
@@ -45,7 +43,7 @@ namespace DorraNex.Service
         /// Metodo que se utiliza para chequear si hay operatividad de internet en el dispositivo
         /// </summary>
         /// <returns>Se llama al webservice y retorna el valor nulo OK</returns>
-        public async Task<bool> CheckOperatividad()
+        public async Task<bool> PingService()
         {
             // Uses its own client, not ExecuteRequest, so the check returns the raw boolean body;
             // a failed or unparsable response yields false.
@@ -61,7 +59,7 @@ namespace DorraNex.Service
             return someObj.Data;
         }
 
-        public async Task<long> SaveSolicDesc(long idCliente, long idSucursal, long referencia, string notas)
+        public async Task<long> SolicitarDescuento(long idCliente, long idSucursal, long referencia, string notas)
         {
             // Credentials go in unescaped as the first segment; the numeric ids need no escaping.
             // Only the free-text notes are escaped.
@@ -173,7 +171,7 @@ namespace DorraNex.Service
         /// <summary>
         /// Retorna la autorizacion de la fecha indicada para realizar el cambio de descuentos
         /// </summary>
-        public async Task<string> VerifAutorizDesc(int fecha, long idCliente, long idSucursal, long referencia)
+        public async Task<string> VerificarAutorizacionDescuento(int fecha, long idCliente, long idSucursal, long referencia)
         {
             // Returns the authorisation text as sent by the service, possibly null.
             var request = new RestRequest(string.Format("verifAutorizDesc/{0}/{1}/{2}/{3}/{4}", AutenticacionBL.Credentials,
@@ -182,7 +180,7 @@ namespace DorraNex.Service
             return someObj.Data.Data;
         }
 
-        public async Task<int> VerifClaveDesc(int fecha, long idCliente, long idSucursal, long referencia, string clave)
+        public async Task<int> VerificarClaveAutorizacionDescuento(int fecha, long idCliente, long idSucursal, long referencia, string clave)
         {
             // The key is escaped since it may hold reserved characters. The service's text result
             // converts to int; non-numeric text throws.

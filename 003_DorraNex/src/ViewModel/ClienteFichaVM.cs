@@ -1,5 +1,5 @@
 using MobileDataModel.DTO;
-using SQLite.Net;
+using SQLite;
 using System.Collections.Generic;
 using System.Linq;
 

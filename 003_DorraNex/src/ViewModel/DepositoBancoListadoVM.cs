@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using MobileDataModel.ReferenceData;
 using System.Collections.ObjectModel;
 using MobileDataModel;
 using DorraNex.Database;
-using DorraNex.parameters;
 using System;
 
 namespace DorraNex.ViewModel

@@ -3,6 +3,7 @@ using DorraNex.BL;
 using DorraNex.Database;
 using DorraNex.Service;
 using DorraNex.Sof;
+using MobileDataModel.CallContracts;
 using System;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using MobileDataModel.ReferenceData;
 using MobileDataModel;
 using DorraNex.Database;
 using System;
