@@ -84,8 +84,8 @@ namespace DorraNex
         {
             get
             {
-                // Each lookup cache below is filled once from the local database on first read and
-                // never refreshed; a duplicate Id makes Add throw partway, leaving a partial
+                // Each lookup cache below is filled from the local database on first read and kept
+                // until LimpiarCaches; a duplicate Id makes Add throw partway, leaving a partial
                 // dictionary that later reads return as is.
                 if (_motivosDev == null)
                 {
@@ -125,6 +125,17 @@ namespace DorraNex
         public static void LimpiarCacheTasas()
         {
             _tasasCambio = null;
+        }
+
+        /// <summary>
+        /// Drops every catalogue cache after a catalogue sync, so the next reads reload them.
+        /// </summary>
+        public static void LimpiarCaches()
+        {
+            _productos = null; _existencias = null; _proveedores = null; _tiposClientes = null;
+            _categoriasClientes = null; _tiposPrecio = null; _params = null; _formas = null; _accioness = null;
+            _tiposProd = null; _categsProd = null; _especialidades = null; _formasPago = null; _monedas = null;
+            _monedaLocal = null; _entidadesBancarias = null; _tasasCambio = null; _nombresSucursales = null; _motivosDev = null;
         }
 
         public static Dictionary<string, TasaCambio> TasasCambio
@@ -188,8 +199,8 @@ namespace DorraNex
             {
                 if (_monedaLocal == null)
                 {
-                    // The local currency is found by the code "COR"; once found it is kept for the
-                    // process, so clearing Monedas would not change it.
+                    // The local currency is found by the code "COR"; once found it is kept until
+                    // LimpiarCaches.
                     var moneda = Monedas.Values.Where(x => x.Codigo == "COR").FirstOrDefault();
                     // A missing local currency is a business error, raised on every read until a
                     // "COR" row exists, because nothing is cached on failure.

@@ -31,9 +31,9 @@ namespace DorraNex.Database
         /// </summary>
         public int PasoUltimaSync { get; set; }
         /// <summary>
-        /// Internal setters: only code in this assembly can record sync dates.
+        /// Public setters: sqlite-net stores only properties with a public setter.
         /// </summary>
-        public DateTime? UltFechaSync { get; internal set; }
-        public DateTime? UltFechaNotidDocsSinEnviar { get; internal set; }
+        public DateTime? UltFechaSync { get; set; }
+        public DateTime? UltFechaNotidDocsSinEnviar { get; set; }
     }
 }
