@@ -14,7 +14,6 @@ using NavigationView = Google.Android.Material.Navigation.NavigationView;
 using DrawerLayout = AndroidX.DrawerLayout.Widget.DrawerLayout;
 using BraviRia.Activities;
 using DorraNex.BL;
-using DorraNex.Tools;
 
 namespace BraviRia.Activities
 {
@@ -480,7 +479,7 @@ namespace BraviRia.Activities
 			alert.Create().Show();
 		}
 
-		public void Confirm(string titulo, string msg, EventHandler<DialogClickEventArgs> okAction, EventHandler<DialogClickEventArgs> cancelAction)
+		public void Confirm(string titulo, string msg, EventHandler<DialogClickEventArgs> okAction, EventHandler<DialogClickEventArgs> cancelAction = null)
 		{
 			AndroidX.AppCompat.App.AlertDialog.Builder alert = new AndroidX.AppCompat.App.AlertDialog.Builder(this);
 

@@ -16,7 +16,6 @@ using MobileDataModel.DTO;
 using DorraNex;
 using DorraNex.ViewModel;
 using DorraNex.Utils;
-using DorraNex.Infos;
 
 namespace BraviRia.Adapters
 {

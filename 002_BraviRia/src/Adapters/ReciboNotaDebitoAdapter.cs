@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using MobileDataModel;
-using Selridor;
 using BraviRia.Fragments;
 using DorraNex;
 using DorraNex.Database;

@@ -3,7 +3,6 @@ using MobileDataModel;
 using MobileDataModel.DTO;
 using Android.Views;
 using Android.Widget;
-using Selridor;
 using DorraNex;
 using DorraNex.Database;
 using DorraNex.ViewModel;

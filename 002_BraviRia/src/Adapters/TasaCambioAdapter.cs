@@ -4,7 +4,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using MobileDataModel;
-using Selridor;
 using BraviRia.Fragments;
 using DorraNex.Database;
 using DorraNex.ViewModel;

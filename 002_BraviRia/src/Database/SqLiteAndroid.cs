@@ -1,7 +1,5 @@
 using DorraNex.Database;
-using SQLite.Net;
-using SQLite.Net.Interop;
-using SQLite.Net.Platform.XamarinAndroid;
+using SQLite;
 using System;
 using System.IO;
 
@@ -21,7 +19,7 @@ namespace BraviRia.Database
         {
             var dbName = "localdb.db3";
             var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), dbName);
-            var connection = new SQLiteConnection(new SQLitePlatformAndroidN(), path);
+            var connection = new SQLiteConnection(path);
             return connection;
 
         }

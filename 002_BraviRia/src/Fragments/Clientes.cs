@@ -11,7 +11,6 @@ using Android.Widget;
 using DorraNex;
 using DorraNex.ViewModel;
 using DorraNex.BL;
-using DorraNex.ManejoErrores;
 using BraviRia.Adapters;
 using BraviRia.Activities;
 

@@ -17,7 +17,6 @@ using DorraNex.ViewModel;
 using DorraNex;
 using BraviRia.Activities;
 using AndroidX.Fragment.App;
-using BraviRia.Widgets;
 using Android.Content.Res;
 
 namespace BraviRia.Fragments

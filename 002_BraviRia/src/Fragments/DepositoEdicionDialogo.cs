@@ -16,7 +16,6 @@ using Android.Content.PM;
 using Javax.Security.Auth;
 using DorraNex.ViewModel;
 using BraviRia.Adapters;
-using DorraNex.ViewModel.Abstract;
 using DorraNex.Utils;
 using DorraNex.Database;
 using DorraNex.BL;

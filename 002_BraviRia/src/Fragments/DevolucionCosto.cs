@@ -15,7 +15,6 @@ using Android.Text;
 using DorraNex.ViewModel;
 using DorraNex;
 using DorraNex.Database;
-using DorraNex.DataAccess;
 using DorraNex.BL;
 using BraviRia.Adapters;
 using BraviRia.Activities;

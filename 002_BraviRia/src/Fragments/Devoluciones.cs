@@ -11,7 +11,6 @@ using BraviRia.Helpers;
 using DorraNex;
 using DorraNex.BL;
 using DorraNex.Database;
-using DorraNex.Proxy;
 using DorraNex.ViewModel;
 using System;
 using System.Globalization;

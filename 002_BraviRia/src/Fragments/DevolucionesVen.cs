@@ -9,7 +9,6 @@ using Android.App;
 using DorraNex.Database;
 using DorraNex.ViewModel;
 using DorraNex.BL;
-using DorraNex.Proxy;
 using DorraNex;
 using Android.Content;
 using BraviRia.Activities;

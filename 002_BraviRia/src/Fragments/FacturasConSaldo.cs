@@ -14,10 +14,7 @@ using DorraNex.BL;
 using BraviRia.Adapters;
 
 using MobileDataModel.DTO;
-using DorraNex.DataAccess;
 using DorraNex.Database;
-using DorraNex.Enums;
-using DorraNex.Errors;
 using AndroidX.Fragment.App;
 
 namespace BraviRia.Fragments

@@ -10,7 +10,6 @@ using System;
 using System.Threading.Tasks;
 using AndroidX.Fragment.App;
 using DorraNex;
-using BraviRia.interfaces;
 using DorraNex.ViewModel;
 
 namespace BraviRia.Fragments

@@ -42,7 +42,7 @@ namespace BraviRia.Fragments
         /// <summary>
         /// Leaves _inputType at its default, so the EditText keeps the input type from the layout.
         /// </summary>
-        public InputBoxDialog(string titulo, string hint, string texto)
+        public InputBoxDialog(string titulo, string hint, string texto = "")
         {
             _hint = hint;
             _titulo = titulo;

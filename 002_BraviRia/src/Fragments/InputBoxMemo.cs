@@ -37,7 +37,7 @@ namespace BraviRia.Fragments
         public Func<string, bool> Validador { get; set; }
 
 
-        public InputBoxMemo(string titulo, string hint, string texto, bool read_only)
+        public InputBoxMemo(string titulo, string hint, string texto, bool read_only = false)
         {
             _hint = hint;
             _titulo = titulo;

@@ -682,8 +682,8 @@ namespace BraviRia.Fragments
 
             var ped = adapter[currentPosition];
             Globals.PedidoActual = ped;
-            // Previous sales are also loaded, for the customer account screen that follows.
-            Globals.PedidoActual.CargarDetalles(traeventasAnteriores: true);
+            // Only the customer is reloaded, for the customer account screen that follows.
+            Globals.PedidoActual.CargarDetalles(soloCliente: true);
             Globals.ClienteFichaActual = new ClienteFichaVM(ped.Cliente.Cliente);
             await MainActivity.Main.ShowFragment<ConsultaCxC>();
         }
@@ -698,7 +698,7 @@ namespace BraviRia.Fragments
             var ped = adapter[currentPosition];
             Globals.PedidoActual = ped;
             // Same preparation as VerCxC, but it opens the customer file instead.
-            Globals.PedidoActual.CargarDetalles(traeventasAnteriores: true);
+            Globals.PedidoActual.CargarDetalles(soloCliente: true);
             Globals.ClienteFichaActual = new ClienteFichaVM(ped.Cliente.Cliente);
             await MainActivity.Main.ShowFragment<FichaCliente>();
         }

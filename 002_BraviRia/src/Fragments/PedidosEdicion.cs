@@ -19,7 +19,6 @@ using System.Threading.Tasks;
 using DorraNex;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using BraviRia.ViewHolder;
 
 namespace BraviRia.Fragments
 {

@@ -11,8 +11,6 @@ using OxyPlot;
 using OxyPlot.Xamarin.Android;
 using OxyPlot.Series;
 using DorraNex;
-using DorraNex.DataSource;
-using DorraNex.Infrastructure;
 using MobileDataModel.DTO;
 using AndroidX.AppCompat.App;
 using Android.Graphics;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DorraNex.Database;
 using DorraNex.Sof;
 using DorraNex.ViewModel;
 using MobileDataModel.CallContracts;
@@ -26,6 +27,14 @@ namespace DorraNex.BL
             if (!res.Ok)
                 throw new BusinessException(res.Message);
             return res;
+        }
+
+        /// <summary>
+        /// Deletes the deposits already sent (state "E") and returns how many were deleted.
+        /// </summary>
+        public static int EliminarDepositosEnviados()
+        {
+            return App.Db.Table<SccDepositoBanco>().Delete(x => x.Estado == "E");
         }
     }
 }
