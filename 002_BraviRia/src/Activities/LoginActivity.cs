@@ -217,6 +217,8 @@ namespace BraviRia.Activities
         /// </summary>
         private void Dialog_InfoConexionCambiada()
         {
+            // The change saved new settings; the copy kept since OnCreate is saved again with the access key.
+            set = SettingsBL.GetSettings();
             user_login.Text = "";
             password.Text = "";
             user_login.RequestFocus();
