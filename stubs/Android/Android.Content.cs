@@ -44,7 +44,11 @@ namespace Android.Content
 
         public virtual void StartActivity(Intent intent)
         {
-            Dispositivo.Registrar("intent: " + intent.Action + " " + intent.Data + " " + intent.Type);
+            // A package archive opened for viewing goes to the package installer, which asks to install it.
+            if (intent.Action == Intent.ActionView && intent.Type == "application/vnd.android.package-archive")
+                Dispositivo.Registrar("instalador: ¿Desea instalar esta aplicación? " + intent.Data);
+            else
+                Dispositivo.Registrar("intent: " + intent.Action + " " + intent.Data + " " + intent.Type);
         }
 
         public ContentResolver ContentResolver { get; } = new ContentResolver();
