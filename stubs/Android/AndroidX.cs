@@ -60,6 +60,9 @@ namespace AndroidX.Fragment.App
 
         internal View View;
 
+        // The texts of the view's EditTexts when it went to the back stack, put back on its next view as Android restores view state.
+        Dictionary<int, string> _textos;
+
         public Resources Resources => Resources.Instancia;
 
         public virtual void OnCreate(Bundle savedInstanceState) { }
@@ -98,6 +101,10 @@ namespace AndroidX.Fragment.App
                 OnViewCreated(View, null);
             }
             OnActivityCreated(null);
+            foreach (var texto in _textos ?? new Dictionary<int, string>())
+                if (View?.FindViewById(texto.Key) is EditText editText)
+                    editText.Text = texto.Value;
+            _textos = null;
             OnResume();
         }
 
@@ -110,6 +117,15 @@ namespace AndroidX.Fragment.App
         {
             View?.Padre?.RemoveView(View);
             View = null;
+        }
+
+        internal void GuardarTextos(View vista)
+        {
+            _textos ??= new Dictionary<int, string>();
+            if (vista is EditText editText && editText.Id != 0)
+                _textos[editText.Id] = editText.Text;
+            foreach (var hijo in (vista as ViewGroup)?.Hijos ?? new List<View>())
+                GuardarTextos(hijo);
         }
     }
 
@@ -268,6 +284,8 @@ namespace AndroidX.Fragment.App
             _operaciones.Add(() => {
                 foreach (var otro in _manager.Agregados.Where(f => f.Contenedor == containerViewId && f != fragment).ToList())
                 {
+                    if (_apilar)
+                        otro.GuardarTextos(otro.View);
                     _manager.Quitar(otro);
                     Quitados.Add(otro);
                 }

@@ -42,6 +42,11 @@ namespace Enterprise.Tests
                 t.Ejecutar("menu mnuQuitarExistencia");
                 Assert.Contains("[TextView txtCodProducto] P005", t.Pantalla);
                 Assert.Contains("[TextView txtCuentaRegistros] 1 Producto(s)", t.Pantalla);
+
+                // Back from a product's card the search is still in its box and on the list.
+                t.Ejecutar("item listViewProductos 0", "back");
+                Assert.Contains("[EditText txtBuscar] \"omep\"", t.Pantalla);
+                Assert.Contains("[TextView txtCuentaRegistros] 1 Producto(s)", t.Pantalla);
             }
         }
 
