@@ -57,6 +57,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Job92_NuevoDeposito_EnCordobasSinConversion()
+        {
+            using (var t = EnDepositos())
+            {
+                t.Ejecutar("menu MenuItemNuevoDeposito", "select spinEntidadBancaria 1", "type txtMtoPagar 150.50");
+                Assert.Contains("[EditText txtTasa] \"0.10\" (inactivo)", t.Pantalla);
+                Assert.Contains("[EditText txtMontoPagarNac] \"150.50\"", t.Pantalla);
+                t.Ejecutar("type txtMinuta MIN-1", "photo " + Path.Combine(t.Dir, "minuta.png"), "tap imgCamera", "tap imgAceptar");
+                var d = Assert.Single(Guardados(t));
+                Assert.Equal((150.50m, 150.50m), (d.Monto, d.MontoNacional));
+            }
+        }
+
+        [Fact]
         public void Job92_NuevoDeposito_DatosFaltantesSeRechazanYNadaSeGuarda()
         {
             using (var t = EnDepositos())

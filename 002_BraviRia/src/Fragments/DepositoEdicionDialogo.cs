@@ -449,8 +449,8 @@ namespace BraviRia.Fragments
             }
 
             // Rounded to 2 decimals so the stored value matches the N2 text shown in
-            // txtMontoNacional.
-            decimal montoNac = Math.Round(tasa * monto, 2);
+            // txtMontoNacional. COR carries the 0.1 placeholder rate and needs no conversion.
+            decimal montoNac = _deposito.Moneda.Codigo == "COR" ? monto : Math.Round(tasa * monto, 2);
 
             // Margen de 0.01
             decimal dif = _montoPorPagar - montoNac;
