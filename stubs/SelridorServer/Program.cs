@@ -340,7 +340,7 @@ namespace SelridorServer
 
         private static string Texto(long fecha)
         {
-            return Datos.ToDate(fecha).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            return Datos.ToDate(fecha).ToString("dd/MM/yy", CultureInfo.InvariantCulture);
         }
 
         private static (int Fi, int Ff) Periodo(bool dia, bool semana, bool mes, int fi, int ff)
