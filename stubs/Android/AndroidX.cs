@@ -235,6 +235,11 @@ namespace AndroidX.Fragment.App
             if (apilar)
             {
                 _pila.Add(transaccion);
+                foreach (var f in transaccion.Quitados)
+                {
+                    f.Activity = _actividad;
+                    f.FragmentManager = this;
+                }
                 BackStackChanged?.Invoke(this, EventArgs.Empty);
             }
             _actividad.ReconstruirMenu();
