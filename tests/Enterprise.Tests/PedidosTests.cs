@@ -228,6 +228,264 @@ namespace Enterprise.Tests
                 Assert.Contains("== MainActivity: Historial de ventas ==", t.Pantalla);
             }
         }
+        [Fact]
+        public void Job29_ClienteDelPedido_NoCambiaConProductos()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 2);
+                Assert.Contains("[TextView txtCliente] C0002 - PRINCIPAL/DISTRIBUIDORA LA PAZ", t.Pantalla);
+                Assert.Contains("[TextView txtTipoPrecio] Precio mayorista", t.Pantalla);
+                t.Ejecutar("menu action_agregarProducto", "item listViewProductos 0", "type txtCantidad 1", "tap imgAceptar", "back", "tap layNombreCliente");
+                Assert.Contains("No es posible cambiar el cliente a un pedido que ya tiene productos.", t.Pantalla);
+                Assert.Contains("== MainActivity: Editar pedido ==", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job30_Condicion_ContadoYCredito()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 10));
+                Assert.Contains("[Spinner spinCondicion] Crédito", t.Pantalla);
+                t.Ejecutar("select spinCondicion 0");
+                Enviar(t);
+                Assert.Equal("CO", t.Datos.Pedidos.Last().Pedido.Tipo);
+                Assert.Equal("CO", Tabla<SfaPedido>(t).Single().Tipo);
+            }
+        }
+
+        [Fact]
+        public void Job31_AgregarProductos_ConPrecioYBonificacionDeLasReglas()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 12));
+                t.Ejecutar("menu action_agregarProducto");
+                Assert.Contains("[ListView listViewProductos] 4 filas", t.Pantalla);
+                Assert.DoesNotContain("P001", t.Pantalla);
+                t.Ejecutar("item listViewProductos 0", "type txtCantidad 5", "tap imgAceptar", "back");
+
+                Assert.Contains("DETALLES (2)", t.Pantalla);
+                Assert.Contains("[TextView txtTotal] 1,830.00", t.Pantalla);
+                var det = Tabla<SfaPedidoDetalle>(t).OrderBy(x => x.objProductoID).ToArray();
+                Assert.Equal((12, 1, 90m), (det[0].CantidadOrdenada, det[0].CantidadBonificada, det[0].Precio));
+                Assert.Equal((5, 0, 150m), (det[1].CantidadOrdenada, det[1].CantidadBonificada, det[1].Precio));
+                Assert.Equal(1830, Tabla<SfaPedido>(t).Single().Total);
+            }
+        }
+
+        [Fact]
+        public void Job32_EditarLinea_CantidadRechazadaYPrecioEditado()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 10));
+                t.Ejecutar("tap listViewDetalles 0 layitem", "type txtCantidad 0", "tap imgAceptar");
+                Assert.Contains("!La cantidad ordenada debe ser mayor que cero.", t.Pantalla);
+                t.Ejecutar("type txtCantidad 24", "tap imgAceptar");
+                Assert.Contains("[TextView label_det_bonif] 3", t.Pantalla);
+                Assert.Contains("[TextView txtTotal] 2,160.00", t.Pantalla);
+
+                t.Ejecutar("tap listViewDetalles 0 layitem", "type txtPrecio 80", "tap imgAceptar");
+                Assert.Contains("[TextView txtTotal] 1,920.00", t.Pantalla);
+                Enviar(t);
+                Assert.Contains("Causa: Precio especial", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job33_EliminarLinea_DesaplicaLasPromociones()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 12), (0, 1));
+                t.Ejecutar("menu action_aplicarPromocion", "item listViewPromos 0", "menu menu_aplicar", "button positive");
+                t.Ejecutar("tap listViewDetalles 0 cmddelete");
+                Assert.Contains("¿Confirma que desea eliminar el producto 'P001 - ACETAMINOFEN 500 MG X 100 TAB' del pedido?", t.Pantalla);
+                t.Ejecutar("button positive");
+                Assert.Contains("Las promociones han sido desaplicadas.", t.Pantalla);
+                Assert.Contains("DETALLES (1)", t.Pantalla);
+                Assert.Contains("[TextView txtTotal] 150.00", t.Pantalla);
+                Assert.Single(Tabla<SfaPedidoDetalle>(t));
+                Assert.Empty(Tabla<SfaPedidoPromocion>(t));
+            }
+        }
+
+        [Fact]
+        public void Job34_LineaFichaDelProductoYCopiarNombre()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (2, 3));
+                t.Ejecutar("tap listViewDetalles 0 cmdcopiar");
+                Assert.Contains("El nombre del producto ha sido copiado al portapapeles.", t.Pantalla);
+                Assert.Contains("portapapeles: P003 - AMOXICILINA 500 MG X 21 CAP", t.Pantalla);
+                t.Ejecutar("button positive", "tap listViewDetalles 0 cmdgoto");
+                Assert.Contains("== MainActivity: Ficha del producto ==", t.Pantalla);
+                Assert.Contains("[TextView txtProveedor] PRV2 - Farma Internacional", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job35_36_AplicarYQuitarPromociones()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 5));
+                Assert.Contains("No se encontraron promociones aplicables al pedido.", t.Ejecutar("menu action_aplicarPromocion"));
+                t.Ejecutar("button positive", "tap listViewDetalles 0 layitem", "type txtCantidad 12", "tap imgAceptar", "menu action_aplicarPromocion");
+                Assert.Contains("[TextView txtPromoSelec] PR1 - 5% en compras desde C$ 1,000", t.Pantalla);
+                t.Ejecutar("item listViewPromos 0", "menu menu_aplicar", "button positive", "tap tabNotas");
+                Assert.Contains("PROMOCIONES (1)", t.Pantalla);
+                Assert.Contains("[TextView label_pedido_promocion_codigo] PR1", t.Pantalla);
+                Assert.Equal(1, Tabla<SfaPedidoPromocion>(t).Single().objPromocionID);
+
+                t.Ejecutar("tap listViewPromos 0 cmddelete_pedido_promocion", "button positive");
+                Assert.Contains("La promoción ha sido desaplicada.", t.Pantalla);
+                Assert.Empty(Tabla<SfaPedidoPromocion>(t));
+
+                t.Ejecutar("button positive", "menu action_aplicarPromocion", "item listViewPromos 0", "menu menu_aplicar", "button positive",
+                    "menu action_desaplicarPromociones", "button positive");
+                Assert.Contains("Las promociones se han desaplicado correctamente.", t.Pantalla);
+                Assert.Contains("[TextView txtLabelNotas] PROMOCIONES\n", t.Pantalla.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void Job37_ExonerarYAplicarImpuesto()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (2, 3));
+                Assert.Contains("[TextView txtImpuesto] 99.00", t.Pantalla);
+                t.Ejecutar("menu action_ignorarImpuesto", "type txtInput AUT-123", "tap imgAceptar");
+                Assert.Contains("[TextView txtImpuesto] 0.00", t.Pantalla);
+                Assert.Contains("[TextView txtTotal] 660.00", t.Pantalla);
+                var p = Tabla<SfaPedido>(t).Single();
+                Assert.Equal((true, "AUT-123"), (p.Exento, p.AutorizacionDGI));
+
+                t.Ejecutar("menu action_ExonerarISV");
+                Assert.Contains("[TextView txtImpuesto] 99.00", t.Pantalla);
+                Assert.Contains("action_ignorarImpuesto", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job38_40_NotasYEnvioDesdeElEditor()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0);
+                Assert.Contains("El pedido no tiene detalle de productos.", t.Ejecutar("menu action_enviarPedido"));
+                t.Ejecutar("button positive", "menu action_agregarProducto", "item listViewProductos 0", "type txtCantidad 10", "tap imgAceptar", "back");
+                t.Ejecutar("menu action_notasPedido", "type txtNotas Llamar antes de entregar", "tap btnAceptar");
+                Enviar(t);
+                Assert.Contains("El pedido ha sido facturado.", t.Pantalla);
+
+                var g = t.Datos.Pedidos.Last();
+                Assert.Equal("Llamar antes de entregar", g.Pedido.Nota);
+                Assert.Equal("FACTURADO", g.Pedido.CodEstado);
+                Assert.Single(g.Detalles);
+                t.Ejecutar("button negative");
+                Assert.Contains("[TextView txtNumero] " + g.Pedido.NumeroCentral.ToString().PadLeft(6, '0'), t.Pantalla);
+                Assert.DoesNotContain("action_enviarPedido", t.Pantalla);
+                Assert.Equal("FACTURADO", Tabla<SfaPedido>(t).Single().CodEstado);
+            }
+        }
+
+        [Fact]
+        public void Job39_Condiciones_LlevanElPedidoAValidacion()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 10));
+                t.Ejecutar("menu action_condicionesPedido", "type txtBonifEspecial 2 extra", "type txtPrecioEspecial P001 a 85", "tap btnAceptar");
+                Enviar(t);
+                Assert.Contains("Estado: Por validar", t.Pantalla);
+                var p = t.Datos.Pedidos.Last().Pedido;
+                Assert.Equal((true, "2 extra", true, "P001 a 85"), (p.BonificacionEspecial, p.BonificacionSolicitada, p.PrecioEspecial, p.PrecioSolicitado));
+            }
+        }
+
+        [Fact]
+        public void Job41_ImprimirDesdeElEditor()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                ConfigurarImpresora(t);
+                NuevoPedido(t, 0, (0, 10));
+                Enviar(t);
+                t.Ejecutar("button negative", "menu action_imprimir");
+                Assert.Contains("El pedido ha sido enviado a la impresora.", t.Pantalla);
+                Assert.Contains("Orden de Pedido", t.Impreso);
+                Assert.Contains("P001 ACETAMINOFEN", t.Impreso);
+            }
+        }
+
+        [Fact]
+        public void Job42_FichaYCxCDesdeElEditor()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 2);
+                Assert.Contains("== MainActivity: Ficha del cliente ==", t.Ejecutar("menu action_fichaCliente"));
+                Assert.Contains("DISTRIBUIDORA LA PAZ", t.Pantalla);
+                Assert.Contains("== MainActivity: Ficha del cliente ==", t.Ejecutar("back", "tap imgFichaCliente"));
+                Assert.Contains("== MainActivity: Cuentas por cobrar ==", t.Ejecutar("back", "tap imgCxC"));
+            }
+        }
+
+        [Fact]
+        public void Job43_SalirDelEditor_GuardaSoloSiConfirmaYHayLineas()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0);
+                Guardar(t);
+                Assert.Contains("[ListView listViewPedidos] 0 filas", t.Pantalla);
+
+                NuevoPedido(t, 0, (0, 10));
+                t.Ejecutar("select spinCondicion 0", "back", "button negative");
+                Assert.Contains("== MainActivity: Editar pedido ==", t.Pantalla);
+                Guardar(t);
+                Assert.Contains("== MainActivity: Pedidos ==", t.Pantalla);
+                Assert.Contains("<icon_co>", t.Pantalla);
+                Assert.Equal("CO", Tabla<SfaPedido>(t).Single().Tipo);
+            }
+        }
+        [Fact]
+        public void Job40_PromocionesObligatorias_NoDejanEnviarSinAplicarlas()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                t.Datos.Params.Single(x => x.Nombre == "AplicacionPromocionesOpcional").Valor = "false";
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
+                NuevoPedido(t, 0, (0, 12));
+                Assert.Contains("Debe aplicarse al menos una promoción al pedido.", t.Ejecutar("menu action_enviarPedido"));
+                t.Ejecutar("button positive", "menu action_aplicarPromocion", "item listViewPromos 0", "menu menu_aplicar", "button positive");
+                Enviar(t);
+                Assert.Contains("El pedido ha sido facturado.", t.Pantalla);
+                Assert.Equal("PR1", t.Datos.Pedidos.Last().Promociones.Single().CodigoPromocion);
+            }
+        }
+
+        [Fact]
+        public void Job22_EnviarSinSesion_PideElIngresoYLuegoEnvia()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                NuevoPedido(t, 0, (0, 10));
+                Guardar(t);
+                DorraNex.BL.AutenticacionBL.EstaAutenticado = false;
+                t.Ejecutar("tap listViewPedidos 0 cmdenviar", "button positive");
+                Assert.Contains("[EditText txtPassword]", t.Pantalla);
+                t.Ejecutar("type txtUsuario vend1", "type txtPassword 1234", "tap cmdLogin");
+                Assert.Contains("El pedido ha sido facturado.", t.Pantalla);
+                Assert.DoesNotContain("txtPassword", t.Pantalla);
+                Assert.Equal(900, t.Datos.Pedidos.Last().Pedido.Total);
+            }
+        }
     }
 }
-
