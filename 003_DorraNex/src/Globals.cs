@@ -135,7 +135,8 @@ namespace DorraNex
             _productos = null; _existencias = null; _proveedores = null; _tiposClientes = null;
             _categoriasClientes = null; _tiposPrecio = null; _params = null; _formas = null; _accioness = null;
             _tiposProd = null; _categsProd = null; _especialidades = null; _formasPago = null; _monedas = null;
-            _monedaLocal = null; _entidadesBancarias = null; _tasasCambio = null; _nombresSucursales = null; _motivosDev = null; _listadoPedidos = null;
+            _monedaLocal = null; _entidadesBancarias = null; _tasasCambio = null; _nombresSucursales = null; _motivosDev = null;
+            _listadoDepositos = null; _listadoPedidos = null;
         }
 
         public static Dictionary<string, TasaCambio> TasasCambio
