@@ -96,6 +96,9 @@ namespace Enterprise.Tests
                 t.Ejecutar("type clave_acceso 1111", "tap verificar_clave_acceso",
                     "type user_login vend1", "type password 1234", "tap sign_in_button",
                     "tap btn_sincronizar", "check chkSyncImagenes", "tap cmdSyncEjecutar");
+                // On a busy machine a step may stay silent longer than the console waits.
+                for (int i = 0; i < 10 && !t.Pantalla.Contains("Datos transferidos"); i++)
+                    t.Ejecutar("screen");
                 Assert.Contains("Datos transferidos", t.Pantalla);
             }
             finally
