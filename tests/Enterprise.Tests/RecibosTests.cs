@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DorraNex.Database;
 using DorraNex.Utils;
+using MobileDataModel.DTO;
 using SQLite;
 using Xunit;
 
@@ -118,7 +119,7 @@ namespace Enterprise.Tests
             {
                 Factura(t, 0, "4896");
                 t.Ejecutar("menu mnu_recibo_enviar");
-                Assert.Contains("pago", t.Pantalla.ToLower());
+                Assert.Contains("no cuadran", t.Pantalla);
                 t.Ejecutar("button positive");
                 Efectivo(t);
                 t.Ejecutar("menu mnu_recibo_enviar", "button positive");
@@ -148,6 +149,97 @@ namespace Enterprise.Tests
                 t.Ejecutar("type txtBuscar norte");
                 Assert.Contains("[TextView txtCuentaRegistros] 1 Recibos (4,896.00)", t.Pantalla);
                 Assert.Contains("[TextView tvNumero] 00007002", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job46_AbrirYEditar()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "1000");
+                t.Ejecutar("back", "back", "menu home", "menu nav_recibos", "tap recibosListView 0 layItem");
+                Assert.Contains("== MainActivity: Editar recibo ==", t.Pantalla);
+                Assert.Contains("[TextView txtCliente] C0001 - SUC. NORTE/FARMACIA CENTRAL", t.Pantalla);
+                Assert.Contains("[TextView tvNumFactura] 90001", t.Pantalla);
+                Assert.Contains("[TextView tvMtoNeto] 1,000.00", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job47_Eliminar()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "1000");
+                t.Ejecutar("back", "back", "menu home", "menu nav_recibos", "tap recibosListView 0 imgCmdBorrar");
+                Assert.Contains("¿Confirma que desea eliminar el recibo '122'?", t.Pantalla);
+                t.Ejecutar("button positive");
+                Assert.Contains("El recibo ha sido eliminado.", t.Pantalla);
+                Assert.Contains("[TextView txtCuentaRegistros] 0 Recibos (0.00)", t.Pantalla);
+                using (var db = Db(t))
+                {
+                    Assert.Empty(db.Table<SccReciboColector>());
+                    Assert.Empty(db.Table<SccReciboDetFactura>());
+                }
+            }
+        }
+
+        [Fact]
+        public void Job48_49_EnviarDesdeLaLista_AplicaElSaldoEImprime()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "1000");
+                t.Ejecutar("back", "back", "menu home", "menu nav_recibos", "tap recibosListView 0 imgCmdEnviar");
+                Assert.Contains("no cuadran", t.Pantalla);
+                t.Ejecutar("button positive", "tap recibosListView 0 layItem");
+                Efectivo(t);
+                t.Ejecutar("back", "tap recibosListView 0 imgCmdEnviar", "button positive");
+                Assert.Contains("se le ha asignado el número 7002", t.Pantalla);
+                Assert.Contains("[TextView tvNumero] 00007002", t.Pantalla);
+                Assert.Equal(3896m, t.Datos.Facturas.Single(x => x.NoFactura == "90001").Saldo);
+                using (var db = Db(t))
+                    Assert.Equal(3896m, db.Table<FacturaDTO>().ToList().Single(x => x.NoFactura == "90001").Saldo);
+                t.Ejecutar("button positive");
+                Assert.Contains("Abono/cancelacion", t.Impreso);
+                File.Delete(Path.Combine(t.Dir, "printer.txt"));
+                t.Ejecutar("button positive", "tap recibosListView 0 imgCmdPrint", "button positive");
+                Assert.Contains("El recibo ha sido enviado a la impresora.", t.Pantalla);
+                Assert.Contains("FA  90001     A     1,000.00", t.Impreso);
+            }
+        }
+
+        [Fact]
+        public void Job50_51_RefrescarEstados_YEliminarFinalizados()
+        {
+            using (var t = Enviado())
+            {
+                t.Datos.Recibos.Single(x => x.Recibo.Numero == 7002).Recibo.CodEstado = "ANULADO";
+                t.Ejecutar("menu menu_refrescar");
+                Assert.Contains("Se han refrescado 1 recibos.", t.Pantalla);
+                Assert.Contains("<ic_action_deny>", t.Pantalla);
+                t.Ejecutar("button positive", "menu menu_eliminar_completados", "button positive");
+                Assert.Contains("Se han eliminado 1 recibos.", t.Pantalla);
+                Assert.Contains("[TextView txtCuentaRegistros] 0 Recibos", t.Pantalla);
+                t.Ejecutar("button positive", "menu menu_eliminar_completados", "button positive");
+                Assert.Contains("No hay recibos pendientes de eliminar.", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job52_53_Tasas_FichaYCxC()
+        {
+            using (var t = Enviado())
+            {
+                t.Ejecutar("menu menu_consulta_tasas");
+                Assert.Contains("[TextView tvTasa] 36.62", t.Pantalla);
+                t.Ejecutar("back", "tap recibosListView 0 imgCmdFicha");
+                Assert.Contains("== MainActivity: Ficha del cliente ==", t.Pantalla);
+                Assert.Contains("[TextView txtSaldo] 3,461.50", t.Pantalla);
+                t.Ejecutar("back", "tap recibosListView 0 imgCmdCxC");
+                Assert.Contains("== MainActivity: Cuentas por cobrar ==", t.Pantalla);
+                Assert.Contains("90002", t.Pantalla);
             }
         }
     }

@@ -110,6 +110,7 @@ namespace DorraNex.ViewModel
         /// </summary>
         public void Eliminar(ReciboVM obj)
         {
+            obj.CargarDetalles();
             App.Db.BeginTransaction();
             try
             {
