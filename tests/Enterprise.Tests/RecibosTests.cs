@@ -242,5 +242,230 @@ namespace Enterprise.Tests
                 Assert.Contains("90002", t.Pantalla);
             }
         }
+
+        [Fact]
+        public void Job57_58_EditarYQuitarFactura()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "4896");
+                t.Ejecutar("tap listViewFacturas 0 layItem");
+                Assert.Contains("[TextView tvTitulo] Editar Factura", t.Pantalla);
+                t.Ejecutar("type txtRetencionDGI 5000", "tap imgAceptar");
+                Assert.Contains("!El monto retenido no puede ser mayor al monto a pagar.", t.Pantalla);
+                t.Ejecutar("type txtRetencionDGI 100", "type txtOtro 50", "tap imgAceptar");
+                Assert.Contains("[TextView tvMtoRetencion] 100.00", t.Pantalla);
+                Assert.Contains("[TextView tvMtoOtros] 50.00", t.Pantalla);
+                t.Ejecutar("tap listViewFacturas 0 imgCmdBorrar");
+                Assert.Contains("¿Confirma que desea eliminar la factura '90001' del recibo?", t.Pantalla);
+                t.Ejecutar("button positive");
+                Assert.Contains("[TextView txtLabelFacturas] FACS\n", t.Pantalla);
+                Assert.Contains("[TextView tvMtoNeto] 0.00", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Empty(db.Table<SccReciboDetFactura>());
+            }
+        }
+
+        [Fact]
+        public void Job59_DescuentoProntoPago_TopadoAlCalculado()
+        {
+            using (var t = Recibo())
+            {
+                using (var db = Db(t))
+                    db.Insert(new ClienteDescuentoProveedorDTO { SucursalId = 1001, ObjProveedorID = 2, PrcDescuento = 2 });
+                Factura(t, 1, "3461.50");
+                Assert.Contains("[TextView tvDescPP] 69.23", t.Pantalla);
+                t.Ejecutar("tap listViewFacturas 0 imgCmdEditarDescPP", "type txtInput 80", "tap imgAceptar");
+                Assert.Contains("!El monto no puede ser mayor que 69.23.", t.Pantalla);
+                t.Ejecutar("type txtInput 30", "tap imgAceptar");
+                Assert.Contains("El descuento pronto pago ha sido actualizado.", t.Pantalla);
+                Assert.Contains("[TextView tvDescPP] 30.00", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job60_61_NotaDeDebito_AgregarEditarYQuitar()
+        {
+            using (var t = Recibo())
+            {
+                t.Ejecutar("tap tabNDs", "menu mnu_recibo_agregar", "item lvNotasDebito 0", "type txtMtoPagar 300", "tap imgViewAceptar");
+                Assert.Contains("255.00", t.Pantalla);
+                t.Ejecutar("type txtMtoPagar 100", "tap imgViewAceptar", "back");
+                Assert.Contains("[TextView txtLabelNDs] NDS (1)", t.Pantalla);
+                Assert.Contains("[TextView tvPago] 100.00", t.Pantalla);
+                t.Ejecutar("tap listViewNDs 0 layItem", "type txtMtoPagar 255", "tap imgViewAceptar");
+                Assert.Contains("[TextView tvMtoND] 250.00", t.Pantalla);
+                t.Ejecutar("tap listViewNDs 0 imgCmdBorrar", "button positive");
+                Assert.Contains("[TextView txtLabelNDs] NDS\n", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Empty(db.Table<SccReciboDetND>());
+            }
+        }
+
+        [Fact]
+        public void Job62_63_NotaDeCredito_AgregarYQuitar()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "4896");
+                t.Ejecutar("tap tabNCs", "menu mnu_recibo_agregar", "item lvNotasCredito 0");
+                t.Ejecutar("button positive", "back");
+                Assert.Contains("[TextView txtLabelNCs] NCS (1)", t.Pantalla);
+                Assert.Contains("[TextView tvMtoNC] 300.00", t.Pantalla);
+                Assert.Contains("[TextView tvMtoNeto] 4,596.00", t.Pantalla);
+                t.Ejecutar("tap listViewNCs 0 imgCmdBorrar", "button positive");
+                Assert.Contains("[TextView tvMtoNeto] 4,896.00", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Empty(db.Table<SccReciboDetNC>());
+            }
+        }
+
+        [Fact]
+        public void Job65_FormaPago_EditarYQuitar()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "1000");
+                t.Ejecutar("tap tabPago", "menu mnu_recibo_agregar", "type txtMtoPagar 600", "tap imgAceptar");
+                Assert.Contains("[TextView tvMtoTotal] 600.00", t.Pantalla);
+                t.Ejecutar("tap listViewPago 0 layItem");
+                Assert.Contains("Editar Pago", t.Pantalla);
+                t.Ejecutar("type txtMtoPagar 1000", "tap imgAceptar");
+                Assert.Contains("[TextView tvMtoTotal] 1,000.00", t.Pantalla);
+                t.Ejecutar("tap listViewPago 0 imgCmdBorrar", "button positive");
+                Assert.Contains("[TextView tvMtoTotal] 0.00", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Empty(db.Table<SccReciboDetFormaPago>());
+            }
+        }
+
+        [Fact]
+        public void Job66_67_PagarTodo_YPagarMonto()
+        {
+            using (var t = Recibo())
+            {
+                t.Ejecutar("menu mnu_recibo_pagar_todo", "button positive");
+                Assert.Contains("[TextView txtLabelFacturas] FACS (2)", t.Pantalla);
+                Assert.Contains("[TextView txtLabelNDs] NDS (1)", t.Pantalla);
+                t.Ejecutar("menu mnu_recibo_pagar_monto", "type txtInput 0", "tap imgAceptar");
+                Assert.Contains("!El monto debe ser mayor que cero", t.Pantalla);
+                t.Ejecutar("type txtInput 5000", "tap imgAceptar");
+                Assert.Contains("El pago del monto especificado ha sido aplicado.", t.Pantalla);
+                Assert.Contains("[TextView txtLabelFacturas] FACS (2)", t.Pantalla);
+                Assert.Contains("[TextView txtLabelNDs] NDS\n", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Equal(5000m, db.Table<SccReciboDetFactura>().ToList().Sum(x => x.Monto));
+            }
+        }
+
+        [Fact]
+        public void Job68_69_70_DescuentoOcasional_SolicitarAutorizarYQuitar()
+        {
+            using (var t = Recibo())
+            {
+                t.Ejecutar("menu mnu_recibo_solic_desc_oca");
+                Assert.Contains("Debe cancelar al menos una factura vencida", t.Pantalla);
+                t.Ejecutar("button positive");
+                Factura(t, 0, "4896");
+                t.Ejecutar("menu mnu_recibo_solic_desc_oca", "type txtInput cliente puntual", "tap imgAceptar");
+                Assert.Contains("La solicitud ha sido enviada exitosamente.", t.Pantalla);
+                var sd = Assert.Single(t.Datos.SolicitudesDescuento);
+                Assert.Equal("cliente puntual", sd.Notas);
+
+                t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
+                Assert.Contains("La solicitud aún no ha sido autorizada.", t.Pantalla);
+                sd.Estado = "DENEGADA";
+                t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
+                Assert.Contains("La solicitud ha sido denegada.", t.Pantalla);
+                sd.Estado = "AUTORIZADA";
+                sd.Clave = "K123";
+                t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
+                Assert.Contains("La aplicación de descuento ocasional ha sido autorizada.", t.Pantalla);
+                Assert.Contains("mnu_desaplic_desc_oca", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Equal("K123", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
+
+                t.Ejecutar("button positive", "tap listViewFacturas 0 layItem", "type txtPrcDescOca 5", "tap imgAceptar");
+                Assert.Contains("que es de 3.00%", t.Pantalla);
+                t.Ejecutar("type txtPrcDescOca 3", "tap imgAceptar");
+                Assert.Contains("[TextView tvPrcDescOca] 3.00 %", t.Pantalla);
+
+                t.Ejecutar("menu mnu_desaplic_desc_oca", "button positive");
+                Assert.Contains("El descuento ocasional ha sido desaplicado.", t.Pantalla);
+                Assert.Contains("[TextView tvPrcDescOca] 0.00 %", t.Pantalla);
+                Assert.Contains("mnu_recibo_aplic_desc_oca", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job69_DescuentoOcasional_SinConexionConClave()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "4896");
+                t.Servidor.StopAsync().GetAwaiter().GetResult();
+                t.Ejecutar("menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
+                Assert.Contains("!Favor ingresar clave de autorización.", t.Pantalla);
+                t.Ejecutar("type txtClave K999", "tap imgAceptar");
+                Assert.Contains("La aplicación de descuento ocasional ha sido habilitada.", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Equal("K999", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
+            }
+        }
+
+        [Fact]
+        public void Job71_ExonerarYCobrarImpuesto()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 1, "3461.50");
+                t.Ejecutar("menu mnu_recibo_exonerar", "button positive", "type txtInput DGI-77", "tap imgAceptar");
+                Assert.Contains("El impuesto ha sido exonerado.", t.Pantalla);
+                Assert.Contains("[TextView tvMtoExento] 451.50", t.Pantalla);
+                Assert.Contains("mnu_recibo_cobrar_imp", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Equal("DGI-77", db.Table<SccReciboColector>().Single().AutorizacionDGI);
+                t.Ejecutar("button positive", "menu mnu_recibo_cobrar_imp", "button positive");
+                Assert.Contains("[TextView tvMtoExento] 0.00", t.Pantalla);
+                Assert.Contains("mnu_recibo_exonerar", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job72_Notas_SoloLecturaTrasEnviar()
+        {
+            using (var t = Recibo())
+            {
+                Factura(t, 0, "4896");
+                t.Ejecutar("menu mnu_recibo_editar_notas", "type txtInput entregar en caja", "tap imgAceptar");
+                Assert.Contains("Las notas han sido actualizadas.", t.Pantalla);
+                using (var db = Db(t))
+                    Assert.Equal("entregar en caja", db.Table<SccReciboColector>().Single().Notas);
+                Efectivo(t);
+                t.Ejecutar("menu mnu_recibo_enviar", "button positive");
+                Assert.Equal("entregar en caja", t.Datos.Recibos.Last().Recibo.Notas);
+                Assert.DoesNotContain("mnu_recibo_editar_notas", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job75_76_DocumentosEnOtrosRecibos_YCosteo()
+        {
+            using (var t = Recibo())
+            {
+                t.Ejecutar("menu mnu_recibo_consultar_costeo");
+                Assert.Contains("Debe existir al menos una factura en el recibo", t.Pantalla);
+                t.Ejecutar("button positive", "menu mnu_recibo_consultar_docs_otros_rocs");
+                Assert.Contains("No hay documentos en otros recibos para este cliente.", t.Pantalla);
+                Factura(t, 0, "4896");
+                t.Ejecutar("back", "back", "menu menu_add", "tap layNombreCliente", "item VClientes_ListView 0", "menu mnu_recibo_consultar_docs_otros_rocs");
+                Assert.Contains("== MainActivity: Documentos en otros recibos ==", t.Pantalla);
+                Assert.Contains("90001", t.Pantalla);
+                t.Ejecutar("back");
+                Factura(t, 0, "3461.50");
+                t.Ejecutar("menu mnu_recibo_consultar_costeo");
+                Assert.Contains("90002", t.Pantalla);
+            }
+        }
     }
 }
