@@ -208,6 +208,12 @@ namespace Android
         static string Pulsar(View vista)
         {
             if (!vista.Enabled) return vista.IdNombre + " está inactivo";
+            // As on Android, a touch a view does not take goes to the nearest parent that does.
+            var toque = vista;
+            while (!(toque is CompoundButton) && !toque.TieneClick && toque.Padre != null && !(toque is AdapterView))
+                toque = toque.Padre;
+            if (toque.TieneClick)
+                vista = toque;
             if (vista is CompoundButton marca)
                 marca.Checked = !marca.Checked;
             else if (!vista.TieneClick)

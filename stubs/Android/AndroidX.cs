@@ -217,13 +217,13 @@ namespace AndroidX.Fragment.App
             fragmento.Mostrar(contenedor == 0 ? null : _actividad.Contenido?.Buscar(contenedor) as ViewGroup);
         }
 
-        internal void Quitar(Fragment fragmento)
+        internal void Quitar(Fragment fragmento, bool apilado = false)
         {
             if (!Agregados.Remove(fragmento))
                 return;
             fragmento.Agregado = false;
             fragmento.Retirar();
-            if (!_pila.Any(t => t.Quitados.Contains(fragmento)))
+            if (!apilado && !_pila.Any(t => t.Quitados.Contains(fragmento)))
             {
                 fragmento.Activity = null;
                 fragmento.FragmentManager = null;
@@ -268,7 +268,7 @@ namespace AndroidX.Fragment.App
             _operaciones.Add(() => {
                 foreach (var otro in _manager.Agregados.Where(f => f.Contenedor == containerViewId && f != fragment).ToList())
                 {
-                    _manager.Quitar(otro);
+                    _manager.Quitar(otro, _apilar);
                     Quitados.Add(otro);
                 }
                 Poner(containerViewId, fragment, tag);
@@ -281,7 +281,7 @@ namespace AndroidX.Fragment.App
             _operaciones.Add(() => {
                 if (fragment.Agregado)
                 {
-                    _manager.Quitar(fragment);
+                    _manager.Quitar(fragment, _apilar);
                     Quitados.Add(fragment);
                 }
             });

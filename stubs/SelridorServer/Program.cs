@@ -18,6 +18,7 @@ using MobileDataModel;
 using MobileDataModel.CallContracts;
 using MobileDataModel.DTO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace SelridorServer
 {
@@ -729,8 +730,11 @@ namespace SelridorServer
                 case "getobservacionesdevolucion":
                     // Rule chosen: lots marked outside the expiry policy, and a partial return of an
                     // order that had promotions.
+                    // A lot typed by hand (ObjLoteID 0) takes the name of its line, which the app keys by IdLocal.
+                    var lineas = Decodificar<JObject>(r.DetalleProductos);
                     var obs = lotes.Where(x => x.FueraPolitica && !x.Deleted).Select(x => "El lote " + x.NumeroLote + " de "
-                        + d.Productos.FirstOrDefault(p => p.Id == d.Lotes.FirstOrDefault(l => l.Id == x.ObjLoteID)?.ProductoId)?.Nombre + " está fuera de la política de vencimientos.").ToList();
+                        + (d.Productos.FirstOrDefault(p => p.Id == d.Lotes.FirstOrDefault(l => l.Id == x.ObjLoteID)?.ProductoId)?.Nombre
+                        ?? (string)lineas.FirstOrDefault(l => (int?)l["IdLocal"] == x.DevolucionProductoDtoId)?["NombreProducto"]) + " está fuera de la política de vencimientos.").ToList();
                     if (pedido != null && pedido.Promociones.Count > 0 && dv.Parcial)
                         obs.Add("Es una devolución parcial de un pedido con promociones.");
                     return Dato(string.Join(".LF.", obs));
@@ -755,11 +759,11 @@ namespace SelridorServer
                 g.Lotes = lotes.Where(x => !x.Deleted).ToList();
                 if (!dv.PreRegistro)
                 {
-                    // Goods in good condition go back to stock; a return by credit note gives the client one.
+                    // Goods in good condition go back to stock (the bonus is part of the quantity); a return by credit note gives the client one.
                     foreach (var p in g.Productos.Where(x => !dv.DeVencido))
                     {
                         var ex = d.Existencias.FirstOrDefault(x => x.IdProducto == p.ObjProductoID);
-                        if (ex != null) ex.Disponible += p.CantidadDevolver + p.Bonificacion;
+                        if (ex != null) ex.Disponible += p.CantidadDevolver;
                     }
                     if (dv.TipoTramite == "NC")
                     {

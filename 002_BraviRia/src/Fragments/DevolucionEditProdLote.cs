@@ -536,6 +536,7 @@ namespace BraviRia.Fragments
 
             List<ValorCatalogoVM> valoresOtro;
 
+            _lotes = _lotesOrig;
             if (!_dev.Devolucion.DeVencido)
             {
                 // Ordinary returns list only lots that have not expired as of today.

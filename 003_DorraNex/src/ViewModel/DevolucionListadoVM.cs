@@ -105,6 +105,7 @@ namespace DorraNex.ViewModel
         /// </summary>
         public void Eliminar(DevolucionVM obj)
         {
+            obj.CargarDetalles();
             App.Db.BeginTransaction();
             try
             {
