@@ -359,5 +359,21 @@ namespace Enterprise.Tests
                 Assert.Contains("== MainActivity: Cuentas por cobrar ==", t.Ejecutar("back", "tap imgInfoCxC"));
             }
         }
+
+        [Fact]
+        public void Job90_Enviar_ObservaElLoteTecleadoFueraDePolitica()
+        {
+            using (var t = Telefono.Nuevo())
+            {
+                using (var db = Db(t))
+                    db.Execute("update Param set Valor = ? where Nombre = ?", "false", "PoliticaVencidosObligatoria");
+                t.Ejecutar("type user_login vend1", "type password 1234", "tap sign_in_button",
+                    "menu home", "menu nav_devoluciones", "menu mnuDevolucionNuevaDevVencido", "tap layNombreCliente", "item VClientes_ListView 0",
+                    "tap tvTramite", "item lvItems 1", "menu dev_edit_menu_producto", "item listViewProductos 0", "tap laySelectLote", "item lvItems 2",
+                    "type tvNumero LX-1", "tap laySelectMesVence", "item lvItems 0", "tap laySelectAnioVence", "item lvItems 0",
+                    "type tvDevolver 2", "tap imgAceptar", "back", "menu dev_edit_menu_enviar");
+                Assert.Contains("El lote LX-1 de P001 - ACETAMINOFEN 500 MG X 100 TAB está fuera de la política de vencimientos.", t.Pantalla);
+            }
+        }
 }
 }
