@@ -233,13 +233,13 @@ namespace AndroidX.Fragment.App
             fragmento.Mostrar(contenedor == 0 ? null : _actividad.Contenido?.Buscar(contenedor) as ViewGroup);
         }
 
-        internal void Quitar(Fragment fragmento)
+        internal void Quitar(Fragment fragmento, bool apilado = false)
         {
             if (!Agregados.Remove(fragmento))
                 return;
             fragmento.Agregado = false;
             fragmento.Retirar();
-            if (!_pila.Any(t => t.Quitados.Contains(fragmento)))
+            if (!apilado && !_pila.Any(t => t.Quitados.Contains(fragmento)))
             {
                 fragmento.Activity = null;
                 fragmento.FragmentManager = null;
@@ -251,11 +251,6 @@ namespace AndroidX.Fragment.App
             if (apilar)
             {
                 _pila.Add(transaccion);
-                foreach (var f in transaccion.Quitados)
-                {
-                    f.Activity = _actividad;
-                    f.FragmentManager = this;
-                }
                 BackStackChanged?.Invoke(this, EventArgs.Empty);
             }
             _actividad.ReconstruirMenu();
@@ -291,7 +286,7 @@ namespace AndroidX.Fragment.App
                 {
                     if (_apilar)
                         otro.GuardarTextos(otro.View);
-                    _manager.Quitar(otro);
+                    _manager.Quitar(otro, _apilar);
                     Quitados.Add(otro);
                 }
                 Poner(containerViewId, fragment, tag);
@@ -304,7 +299,7 @@ namespace AndroidX.Fragment.App
             _operaciones.Add(() => {
                 if (fragment.Agregado)
                 {
-                    _manager.Quitar(fragment);
+                    _manager.Quitar(fragment, _apilar);
                     Quitados.Add(fragment);
                 }
             });
