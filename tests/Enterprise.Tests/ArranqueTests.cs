@@ -32,23 +32,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job05_Conexion_QuedaGuardadaParaElProximoArranque()
-        {
-            using (var t = Telefono.Nuevo(preparado: false))
-            {
-                t.ConfigurarConexion();
-                Assert.Contains("toast: La información de conexión ha sido cambiada con éxito", t.Pantalla);
-                t.Ejecutar("type clave_acceso 1111", "tap verificar_clave_acceso");
-
-                // The next start checks the version against the server that was set.
-                var pantalla = new Android.Consola(typeof(BraviRia.Resource).Assembly, t.Dir).Iniciar();
-                Assert.DoesNotContain("Error descargando el archivo de versiones", pantalla);
-                Assert.Contains("user_login", pantalla);
-            }
-        }
-
-        [Fact]
-        public void Job05_Conexion_SinUrlSeRechaza()
+        public void Job05_Conexion_SinUrlSeRechazaYConUrlQuedaGuardada()
         {
             using (var t = Telefono.Nuevo(preparado: false))
             {
@@ -57,6 +41,14 @@ namespace Enterprise.Tests
                     t.Ejecutar("tap logoImage");
                 t.Ejecutar("tap fabCnn", "type vwInfoConexion_txtUrlWS  ", "tap vwInfoConexion_imgAceptar");
                 Assert.Contains("toast: La URL del web service es requerida", t.Pantalla);
+                t.Ejecutar("type vwInfoConexion_txtUrlWS " + Telefono.Url, "tap vwInfoConexion_imgAceptar");
+                Assert.Contains("toast: La información de conexión ha sido cambiada con éxito", t.Pantalla);
+                t.Ejecutar("type clave_acceso 1111", "tap verificar_clave_acceso");
+
+                // The next start checks the version against the server that was set.
+                var pantalla = new Android.Consola(typeof(BraviRia.Resource).Assembly, t.Dir).Iniciar();
+                Assert.DoesNotContain("Error descargando el archivo de versiones", pantalla);
+                Assert.Contains("user_login", pantalla);
             }
         }
 

@@ -36,7 +36,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job92_NuevoDeposito_EnDolaresConFotoDeLaMinuta()
+        public void Job92_NuevoDeposito_EnDolaresConFotoYEnCordobas()
         {
             using (var t = EnDepositos())
             {
@@ -53,19 +53,13 @@ namespace Enterprise.Tests
                 var d = Assert.Single(Guardados(t));
                 Assert.Equal(("P", 2L, 36.62m, 100m, 3662m, "MIN-7"), (d.Estado, d.objEntidadID, d.TasaCambio, d.Monto, d.MontoNacional, d.NumeroMinuta));
                 Assert.Equal(Convert.ToHexString(Foto), d.Imagen, ignoreCase: true);
-            }
-        }
 
-        [Fact]
-        public void Job92_NuevoDeposito_EnCordobasSinConversion()
-        {
-            using (var t = EnDepositos())
-            {
+                // In córdobas the amount is the national amount, without conversion.
                 t.Ejecutar("menu MenuItemNuevoDeposito", "select spinEntidadBancaria 1", "type txtMtoPagar 150.50");
                 Assert.Contains("[EditText txtTasa] \"0.10\" (inactivo)", t.Pantalla);
                 Assert.Contains("[EditText txtMontoPagarNac] \"150.50\"", t.Pantalla);
                 t.Ejecutar("type txtMinuta MIN-1", "photo " + Path.Combine(t.Dir, "minuta.png"), "tap imgCamera", "tap imgAceptar");
-                var d = Assert.Single(Guardados(t));
+                d = Guardados(t).Single(x => x.NumeroMinuta == "MIN-1");
                 Assert.Equal((150.50m, 150.50m), (d.Monto, d.MontoNacional));
             }
         }

@@ -25,19 +25,6 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                t.Datos.VersionDroid = "1.0.1";
-                var pantalla = Reiniciar(t);
-                Assert.Contains("instalador: ¿Desea instalar esta aplicación? file://" + Path.Combine(t.Dir, "garmevan.apk"), pantalla);
-                Assert.True(File.Exists(Path.Combine(t.Dir, "garmevan.apk")));
-                Assert.Contains("user_login", pantalla);
-            }
-        }
-
-        [Fact]
-        public void Actualizacion_LaMismaVersionNoPideNadaYUnArchivoIlegibleAvisa()
-        {
-            using (var t = Telefono.Nuevo())
-            {
                 t.Datos.VersionDroid = "1.0.0";
                 var pantalla = Reiniciar(t);
                 Assert.DoesNotContain("instalador", pantalla);
@@ -46,6 +33,12 @@ namespace Enterprise.Tests
                 t.Datos.VersionDroid = "beta";
                 Assert.Contains("Error descargando el archivo de versiones.", Reiniciar(t));
                 Assert.False(File.Exists(Path.Combine(t.Dir, "garmevan.apk")));
+
+                t.Datos.VersionDroid = "1.0.1";
+                pantalla = Reiniciar(t);
+                Assert.Contains("instalador: ¿Desea instalar esta aplicación? file://" + Path.Combine(t.Dir, "garmevan.apk"), pantalla);
+                Assert.True(File.Exists(Path.Combine(t.Dir, "garmevan.apk")));
+                Assert.Contains("user_login", pantalla);
             }
         }
 

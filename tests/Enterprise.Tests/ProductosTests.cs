@@ -85,9 +85,14 @@ namespace Enterprise.Tests
         [Fact]
         public void Job108_FichaProducto_PreciosBonificacionesLotesYDatos()
         {
-            using (var t = EnProductos())
+            using (var t = Telefono.EnInicio())
             {
-                t.Ejecutar("item listViewProductos 0");
+                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                {
+                    db.Execute("delete from ProductoEspecialidadDTO where ProductoId = 3");
+                    db.Execute("update ProductoDTO set NombreGenerico = ' ' where Id = 3");
+                }
+                t.Ejecutar("menu home", "menu nav_productos", "item listViewProductos 0");
                 Assert.Contains("== MainActivity: Ficha del producto ==", t.Pantalla);
                 Assert.Contains("[ImageView imgProducto] <imagen 120x120>", t.Pantalla);
                 Assert.Contains("[TextView txtDescProducto] P001 - ACETAMINOFEN 500 MG X 100 TAB", t.Pantalla);
@@ -113,20 +118,9 @@ namespace Enterprise.Tests
                 Assert.Contains("[ListView listViewLotes] 1 filas", t.Pantalla);
                 Assert.Contains("[TextView tvNumLote] L-P001-B", t.Pantalla);
                 Assert.Contains("[ListView listViewLotes] 0 filas", t.Ejecutar("type txtBuscar -b"));
-            }
-        }
 
-        [Fact]
-        public void Job108_FichaProducto_SinGenericoNiEspecialidadesDiceNoDefinido()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
-                {
-                    db.Execute("delete from ProductoEspecialidadDTO where ProductoId = 3");
-                    db.Execute("update ProductoDTO set NombreGenerico = ' ' where Id = 3");
-                }
-                t.Ejecutar("menu home", "menu nav_productos", "tap listViewProductos 2 cmdFichaProducto");
+                // Without a generic name or specialities the card says so.
+                t.Ejecutar("back", "tap listViewProductos 2 cmdFichaProducto");
                 Assert.Contains("[TextView txtDescProducto] P003 - AMOXICILINA 500 MG X 21 CAP", t.Pantalla);
                 Assert.Contains("[TextView txtGenerico] No Definido", t.Pantalla);
                 Assert.Contains("[TextView txtEspecialidades] No Definido", t.Pantalla);

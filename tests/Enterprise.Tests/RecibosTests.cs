@@ -149,6 +149,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("type txtBuscar norte");
                 Assert.Contains("[TextView txtCuentaRegistros] 1 Recibos (4,896.00)", t.Pantalla);
                 Assert.Contains("[TextView tvNumero] 00007002", t.Pantalla);
+                Assert.Contains("[TextView tvFecha] " + DateTime.Today.ToString("dd/MM/yyyy"), t.Pantalla);
             }
         }
 

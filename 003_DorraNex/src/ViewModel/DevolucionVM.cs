@@ -279,10 +279,8 @@ namespace DorraNex.ViewModel
         /// </summary>
         public async Task<bool> EnviarDevolucion()
         {
-            if (!await App.Srv.IsServiceAvailable())
+            if (await CheckQuedaraPendienteEnvio())
             {
-                if (Devolucion.OffLine || Devolucion.PreRegistro)
-                    throw new BusinessException("La operación no puede ser realizada ya que está fuera de cobertura o el servidor Selridor no está disponible.");
                 Devolucion.OffLine = true;
                 SalvarDevolucion();
                 return true;
