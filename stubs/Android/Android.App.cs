@@ -24,27 +24,23 @@ namespace Android.App
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
     }
 
-    public class Application : ContextWrapper
+    public class Application : Context
     {
         public static Context Context { get; } = new Application();
     }
 
-    public class Activity : ContextThemeWrapper
+    public class Activity : Context
     {
         internal View Contenido;
         internal readonly Menu MenuOpciones = new Menu();
 
         public string Title { get; set; }
 
-        public MenuInflater MenuInflater => new MenuInflater(this);
-
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
             var atributo = (ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute));
             Title = atributo?.Label;
         }
-
-        protected virtual void OnStart() { }
 
         protected virtual void OnResume() { }
 
@@ -58,7 +54,6 @@ namespace Android.App
         internal void Crear()
         {
             OnCreate(null);
-            OnStart();
             OnResume();
             ReconstruirMenu();
         }
@@ -212,17 +207,13 @@ namespace Android.App
 
             public Builder SetTitle(string title) { _dialogo.SetTitle(title); return this; }
             public Builder SetMessage(string message) { _dialogo.SetMessage(message); return this; }
-            public Builder SetCancelable(bool cancelable) { _dialogo.SetCancelable(cancelable); return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialogo.PonerBoton(-1, text, handler); return this; }
-            public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, Manejador(listener));
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialogo.PonerBoton(-2, text, handler); return this; }
-            public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, Manejador(listener));
             public AlertDialog Create() => _dialogo;
             public AlertDialog Show() { _dialogo.Show(); return _dialogo; }
         }
     }
 
-    public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
+    public enum ProgressDialogStyle { Horizontal = 1 }
 
     public class ProgressDialog : AlertDialog
     {

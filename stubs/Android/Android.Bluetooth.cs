@@ -66,7 +66,7 @@ namespace Android.Bluetooth
         {
             using (var archivo = new FileStream(Archivo, FileMode.Append))
                 archivo.Write(buffer, offset, count);
-            Consola.Imprimir(Encoding.UTF8.GetString(buffer, offset, count).Replace("\0", "").TrimEnd('\r', '\n'));
+            Dispositivo.Registrar("impresora: " + Encoding.UTF8.GetString(buffer, offset, count).Replace("\0", "").TrimEnd('\r', '\n'));
         }
 
         public override void Flush() { }

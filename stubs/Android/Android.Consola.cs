@@ -26,22 +26,8 @@ namespace Android
 {
     public sealed class Consola
     {
-        /// <summary>The picture file the camera or gallery returns next (set by "photo FILE"); the taker clears it.</summary>
-        public static string FotoPendiente
-        {
-            get => Dispositivo.FotoPendiente;
-            set => Dispositivo.FotoPendiente = value;
-        }
-
         /// <summary>Longest wait for the app to settle after a command; and how long a running async method may stay silent.</summary>
-        public static TimeSpan Espera { get; set; } = TimeSpan.FromSeconds(30);
-        public static TimeSpan Quieto { get; set; } = TimeSpan.FromSeconds(5);
-
-        /// <summary>Printer output (or any device note) to show on the next screen.</summary>
-        public static void Imprimir(string texto)
-        {
-            Dispositivo.Registrar("impresora: " + texto);
-        }
+        static readonly TimeSpan Espera = TimeSpan.FromSeconds(30), Quieto = TimeSpan.FromSeconds(5);
 
         readonly Assembly _app;
 
@@ -58,7 +44,7 @@ namespace Android
                 Dispositivo.Dialogos.Clear();
             Dispositivo.Emergente = null;
             Dispositivo.TomarRegistro();
-            FotoPendiente = null;
+            Dispositivo.FotoPendiente = null;
             Dispositivo.Recursos = new Recursos(app);
             Dispositivo.Ui = new BucleUi();
         }
@@ -88,7 +74,7 @@ namespace Android
                 return "";
             if (partes[0] == "photo" && partes.Length > 1)
             {
-                FotoPendiente = Path.GetFullPath(linea.Trim().Substring(6).Trim());
+                Dispositivo.FotoPendiente = Path.GetFullPath(linea.Trim().Substring(6).Trim());
                 return Pantalla();
             }
             string error = null;

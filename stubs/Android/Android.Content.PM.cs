@@ -8,11 +8,11 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTask = 2 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum Permission { Granted = 0 }
 
     public class PackageInfo : Java.Lang.Object
     {

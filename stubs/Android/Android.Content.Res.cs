@@ -1,4 +1,5 @@
-// Stands in for Android.Content.Res (Mono.Android): the app's colours from res/values/colors.xml.
+// Stands in for Android.Content.Res (Mono.Android): the app's colours from res/values/colors.xml; a text's
+// colour list, which the app only passes back (nothing is drawn).
 using Android.Graphics;
 
 namespace Android.Content.Res
@@ -13,18 +14,5 @@ namespace Android.Content.Res
         }
     }
 
-    public class ColorStateList : Java.Lang.Object
-    {
-        ColorStateList(Color color)
-        {
-            DefaultColor = color.ToArgb();
-        }
-
-        public int DefaultColor { get; }
-
-        public static ColorStateList ValueOf(Color color)
-        {
-            return new ColorStateList(color);
-        }
-    }
+    public class ColorStateList : Java.Lang.Object { }
 }

@@ -11,31 +11,17 @@ namespace Android.Content
         public const string ConnectivityService = "connectivity";
         public const string TelephonyService = "phone";
         public const string WifiService = "wifi";
-        public const string BluetoothService = "bluetooth";
 
-        // Service name -> class of this assembly that stands in for it (one instance each).
-        static readonly Dictionary<string, string> _clasesServicio = new Dictionary<string, string> {
-            { InputMethodService, "Android.Views.InputMethods.InputMethodManager" },
-            { ClipboardService, "Android.Content.ClipboardManager" },
-            { ConnectivityService, "Android.Net.ConnectivityManager" },
-            { TelephonyService, "Android.Telephony.TelephonyManager" },
-            { WifiService, "Android.Net.Wifi.WifiManager" },
+        // Service name -> the one instance that stands in for it.
+        static readonly Dictionary<string, Java.Lang.Object> _servicios = new Dictionary<string, Java.Lang.Object> {
+            { InputMethodService, new Android.Views.InputMethods.InputMethodManager() },
+            { ClipboardService, new ClipboardManager() },
+            { ConnectivityService, new Android.Net.ConnectivityManager() },
+            { TelephonyService, new Android.Telephony.TelephonyManager() },
+            { WifiService, new Android.Net.Wifi.WifiManager() },
         };
-        static readonly Dictionary<string, Java.Lang.Object> _servicios = new Dictionary<string, Java.Lang.Object>();
 
-        public virtual Java.Lang.Object GetSystemService(string name)
-        {
-            lock (_servicios)
-            {
-                if (!_servicios.TryGetValue(name, out var servicio) && _clasesServicio.TryGetValue(name, out var clase))
-                {
-                    var tipo = typeof(Context).Assembly.GetType(clase);
-                    servicio = tipo == null ? null : (Java.Lang.Object)Activator.CreateInstance(tipo, true);
-                    _servicios[name] = servicio;
-                }
-                return servicio;
-            }
-        }
+        public virtual Java.Lang.Object GetSystemService(string name) => _servicios.GetValueOrDefault(name);
 
         public virtual void StartActivity(Type type)
         {
@@ -56,11 +42,7 @@ namespace Android.Content
         public Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instancia;
 
         public string PackageName => Android.Content.PM.PackageManager.Instancia.Paquete;
-
-        public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instancia;
     }
-
-    public class ContextWrapper : Context { }
 
     public class ContentResolver : Java.Lang.Object { }
 
@@ -82,11 +64,7 @@ namespace Android.Content
         }
     }
 
-    public interface IDialogInterface
-    {
-        void Dismiss();
-        void Cancel();
-    }
+    public interface IDialogInterface { }
 
     public interface IDialogInterfaceOnClickListener
     {
@@ -102,10 +80,9 @@ namespace Android.Content
 
     public class ClipData : Java.Lang.Object
     {
-        public string Label { get; private set; }
         public string Text { get; private set; }
 
-        public static ClipData NewPlainText(string label, string text) => new ClipData { Label = label, Text = text };
+        public static ClipData NewPlainText(string label, string text) => new ClipData { Text = text };
     }
 
     public class ClipboardManager : Java.Lang.Object

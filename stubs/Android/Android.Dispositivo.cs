@@ -137,10 +137,8 @@ namespace Android
                 entrada.Hint = Recursos.Valor(A("hint"));
             if (vista is CompoundButton marca && A("checked") == "true")
                 marca.Checked = true;
-            if (vista is LinearLayout lineal && A("orientation") == "vertical")
-                lineal.Orientation = Orientation.Vertical;
             if (vista is Google.Android.Material.Navigation.NavigationView navegacion && (string)e.Attribute(_app + "menu") != null)
-                new MenuInflater(contexto).Inflate(Recursos.IdDe("menu", ((string)e.Attribute(_app + "menu")).Split('/')[1]), navegacion.Menu);
+                new MenuInflater(contexto).Inflate(Recursos.IdDe("menu", ((string)e.Attribute(_app + "menu")).Split('/')[1]), navegacion.Elementos);
             if (vista is ViewGroup grupo)
                 foreach (var hijo in e.Elements())
                     grupo.AddView(CrearVista(contexto, hijo));

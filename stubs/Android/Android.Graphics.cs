@@ -1,5 +1,5 @@
 // Stands in for Android.Graphics and Android.Graphics.Drawables (Mono.Android): a bitmap is its
-// bytes and size (read from a PNG or JPEG header, else 1x1); drawing does nothing.
+// size (read from a PNG or JPEG header, else 1x1); drawing does nothing.
 using System;
 using System.Globalization;
 
@@ -7,21 +7,18 @@ namespace Android.Graphics
 {
     public class Bitmap : Java.Lang.Object
     {
-        internal Bitmap(byte[] datos, int width, int height)
+        internal Bitmap(int width, int height)
         {
-            Datos = datos;
             Width = width;
             Height = height;
         }
 
-        /// <summary>The encoded image the bitmap was decoded from (null for a created one).</summary>
-        public byte[] Datos { get; }
         public int Width { get; }
         public int Height { get; }
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
-            return new Bitmap(null, width, height);
+            return new Bitmap(width, height);
         }
 
         public sealed class Config : Java.Lang.Object
@@ -56,7 +53,7 @@ namespace Android.Graphics
                     }
                 }
             }
-            return new Bitmap(datos, ancho, alto);
+            return new Bitmap(ancho, alto);
         }
 
         static int Entero(byte[] datos, int inicio, int bytes)
@@ -101,15 +98,7 @@ namespace Android.Graphics
 
     public class Rect : Java.Lang.Object
     {
-        public int Left, Top, Right, Bottom;
-
-        public Rect(int left, int top, int right, int bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
+        public Rect(int left, int top, int right, int bottom) { }
     }
 
     public struct Color
@@ -120,8 +109,6 @@ namespace Android.Graphics
         {
             _argb = argb;
         }
-
-        public int ToArgb() => _argb;
 
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color DarkGreen => new Color(unchecked((int)0xFF006400));

@@ -33,11 +33,6 @@ namespace Android.Net
             return new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
         }
 
-        public static Uri Parse(string uriString)
-        {
-            return new Uri(uriString);
-        }
-
         public override string ToString()
         {
             return _texto;

@@ -11,17 +11,13 @@ using Android.OS;
 
 namespace Android.Views
 {
-    public class ContextThemeWrapper : ContextWrapper { }
-
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     public enum WindowFeatures { NoTitle = 1 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2 }
+    public enum MotionEventActions { Down = 0, Up = 1 }
 
-    public class InputEvent : Java.Lang.Object { }
-
-    public class MotionEvent : InputEvent
+    public class MotionEvent : Java.Lang.Object
     {
         readonly float _x;
 
@@ -67,8 +63,6 @@ namespace Android.Views
 
         public Drawable Background { get; set; }
 
-        internal Color ColorFondo;
-
         public ViewGroup.LayoutParams LayoutParameters
         {
             get => _parametros;
@@ -81,10 +75,7 @@ namespace Android.Views
 
         public event EventHandler<TouchEventArgs> Touch;
 
-        public void SetBackgroundColor(Color color)
-        {
-            ColorFondo = color;
-        }
+        public void SetBackgroundColor(Color color) { }
 
         public bool RequestFocus() => true;
 
@@ -163,18 +154,10 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
                 Height = height;
             }
 
-            public int Width { get; set; }
-
             public int Height { get; set; }
-        }
-
-        public class MarginLayoutParams : LayoutParams
-        {
-            public MarginLayoutParams(int width, int height) : base(width, height) { }
         }
     }
 
@@ -222,11 +205,10 @@ namespace Android.Views
 
         public int ItemId { get; internal set; }
         public bool IsVisible { get; private set; } = true;
-        public bool IsChecked { get; private set; }
 
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
 
-        public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
+        public IMenuItem SetChecked(bool @checked) => this;
     }
 
     public class MenuInflater : Java.Lang.Object
@@ -248,7 +230,6 @@ namespace Android.Views
                     Titulo = Dispositivo.Recursos.Valor((string)e.Attribute(_android + "title"))
                 };
                 elemento.SetVisible((string)e.Attribute(_android + "visible") != "false" && (string)e.Parent.Attribute(_android + "visible") != "false");
-                elemento.SetChecked((string)e.Attribute(_android + "checked") == "true");
                 destino.Elementos.Add(elemento);
             }
         }
@@ -261,8 +242,6 @@ namespace Android.Views.InputMethods
 
     public class InputMethodManager : Java.Lang.Object
     {
-        internal InputMethodManager() { }
-
         public bool ShowSoftInput(View view, ShowFlags flags) => true;
 
         public bool HideSoftInputFromWindow(IBinder windowToken, int flags) => true;

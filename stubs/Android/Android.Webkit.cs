@@ -5,7 +5,7 @@ using Android.Content;
 
 namespace Android.Webkit
 {
-    public class WebView : Android.Widget.AbsoluteLayout
+    public class WebView : Android.Views.ViewGroup
     {
         string _html;
 

@@ -12,9 +12,7 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public enum Orientation { Horizontal = 0, Vertical = 1 }
-
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public class TextView : View
     {
@@ -27,10 +25,9 @@ namespace Android.Widget
             get => _texto;
             set
             {
-                int antes = _texto.Length;
                 _texto = value ?? "";
-                TextChanged?.Invoke(this, new TextChangedEventArgs(_texto, 0, antes, _texto.Length));
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(null));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             }
         }
 
@@ -44,7 +41,7 @@ namespace Android.Widget
 
         public bool ShowSoftInputOnFocus { get; set; } = true;
 
-        public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
+        public ColorStateList TextColors { get; } = new ColorStateList();
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
@@ -55,15 +52,9 @@ namespace Android.Widget
             Error = string.IsNullOrEmpty(error) ? null : error;
         }
 
-        public void SetTextColor(Color color)
-        {
-            TextColors = ColorStateList.ValueOf(color);
-        }
+        public void SetTextColor(Color color) { }
 
-        public void SetTextColor(ColorStateList colors)
-        {
-            TextColors = colors;
-        }
+        public void SetTextColor(ColorStateList colors) { }
 
         public void SetTypeface(Typeface tf, TypefaceStyle style) { }
 
@@ -175,9 +166,7 @@ namespace Android.Widget
     {
         public LinearLayout(Context context) : base(context) { }
 
-        internal Orientation Orientation;
-
-        public new class LayoutParams : MarginLayoutParams
+        public new class LayoutParams : ViewGroup.LayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
 
@@ -195,11 +184,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
     }
 
-    public class AbsoluteLayout : ViewGroup
-    {
-        public AbsoluteLayout(Context context) : base(context) { }
-    }
-
     public class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context) { }
@@ -210,19 +194,7 @@ namespace Android.Widget
         public DatePicker(Context context) : base(context) { }
     }
 
-    public interface IAdapter
-    {
-        int Count { get; }
-        Java.Lang.Object GetItem(int position);
-        long GetItemId(int position);
-        View GetView(int position, View convertView, ViewGroup parent);
-    }
-
-    public interface IListAdapter : IAdapter { }
-
-    public interface ISpinnerAdapter : IAdapter { }
-
-    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    public abstract class BaseAdapter : Java.Lang.Object
     {
         internal readonly List<AdapterView> Vistas = new List<AdapterView>();
 
@@ -281,19 +253,19 @@ namespace Android.Widget
 
     public abstract class AdapterView : ViewGroup
     {
-        IAdapter _adaptador;
+        BaseAdapter _adaptador;
         List<View> _filas;
 
         protected AdapterView(Context context) : base(context) { }
 
-        public IAdapter Adapter
+        public BaseAdapter Adapter
         {
             get => _adaptador;
             set
             {
-                (_adaptador as BaseAdapter)?.Vistas.Remove(this);
+                _adaptador?.Vistas.Remove(this);
                 _adaptador = value;
-                (_adaptador as BaseAdapter)?.Vistas.Add(this);
+                _adaptador?.Vistas.Add(this);
                 AdaptadorCambiado();
             }
         }
@@ -335,76 +307,55 @@ namespace Android.Widget
 
         internal void PulsarElemento(int posicion)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, Fila(posicion), posicion, _adaptador.GetItemId(posicion)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(posicion));
         }
 
         internal void PulsarLargoElemento(int posicion)
         {
-            ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(true, this, Fila(posicion), posicion, _adaptador.GetItemId(posicion)));
+            ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(Fila(posicion), posicion));
         }
 
         internal void Seleccionado(int posicion)
         {
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, posicion, posicion < Count ? _adaptador.GetItemId(posicion) : 0));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, posicion));
         }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemLongClickEventArgs : EventArgs
         {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            public ItemLongClickEventArgs(View view, int position)
             {
-                Handled = handled;
-                Parent = parent;
                 View = view;
                 Position = position;
-                Id = id;
             }
 
-            public bool Handled { get; set; }
-            public AdapterView Parent { get; }
             public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemSelectedEventArgs(AdapterView parent, int position)
             {
                 Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
             public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
-    public abstract class AbsListView : AdapterView
-    {
-        protected AbsListView(Context context) : base(context) { }
-    }
-
-    public class ListView : AbsListView
+    public class ListView : AdapterView
     {
         public ListView(Context context) : base(context) { }
 
@@ -519,18 +470,16 @@ namespace Android.Widget
         internal void Elegir(IMenuItem item)
         {
             Dispositivo.Emergente = null;
-            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, item));
+            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
         }
 
         public class MenuItemClickEventArgs : EventArgs
         {
-            public MenuItemClickEventArgs(bool handled, IMenuItem item)
+            public MenuItemClickEventArgs(IMenuItem item)
             {
-                Handled = handled;
                 Item = item;
             }
 
-            public bool Handled { get; set; }
             public IMenuItem Item { get; }
         }
     }
@@ -539,33 +488,9 @@ namespace Android.Widget
 namespace Android.Text
 {
     [Flags]
-    public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, NumberFlagDecimal = 0x2000 }
+    public enum InputTypes { Null = 0, ClassNumber = 2, NumberFlagDecimal = 0x2000 }
 
-    public interface IEditable { }
+    public class TextChangedEventArgs : EventArgs { }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)
-        {
-            Text = text;
-            Start = start;
-            BeforeCount = before;
-            AfterCount = after;
-        }
-
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
-
-    public class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(IEditable editable)
-        {
-            Editable = editable;
-        }
-
-        public IEditable Editable { get; }
-    }
+    public class AfterTextChangedEventArgs : EventArgs { }
 }

@@ -29,7 +29,7 @@ namespace AndroidX.Fragment.App
         {
             base.ReconstruirMenu();
             foreach (var fragmento in SupportFragmentManager.Agregados.Where(f => f.HasOptionsMenu).ToList())
-                fragmento.OnCreateOptionsMenu(MenuOpciones, MenuInflater);
+                fragmento.OnCreateOptionsMenu(MenuOpciones, new MenuInflater(this));
         }
 
         /// <summary>The activity first, then each fragment with an options menu, until one takes the item.</summary>
@@ -71,8 +71,6 @@ namespace AndroidX.Fragment.App
 
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
 
-        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
-
         public virtual void OnResume() { }
 
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
@@ -86,7 +84,7 @@ namespace AndroidX.Fragment.App
             Android.Dispositivo.Publicar(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
         }
 
-        /// <summary>OnCreate (once) → OnCreateView → OnViewCreated → OnActivityCreated → OnResume.</summary>
+        /// <summary>OnCreate (once) → OnCreateView → OnViewCreated → OnResume.</summary>
         internal virtual void Mostrar(ViewGroup contenedor)
         {
             if (!Creado)
@@ -100,7 +98,6 @@ namespace AndroidX.Fragment.App
                 Colocar(contenedor);
                 OnViewCreated(View, null);
             }
-            OnActivityCreated(null);
             foreach (var texto in _textos ?? new Dictionary<int, string>())
                 if (View?.FindViewById(texto.Key) is EditText editText)
                     editText.Text = texto.Value;
@@ -271,11 +268,9 @@ namespace AndroidX.Fragment.App
             _manager = manager;
         }
 
-        public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
-
-        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+        public FragmentTransaction Add(Fragment fragment, string tag)
         {
-            _operaciones.Add(() => Poner(containerViewId, fragment, tag));
+            _operaciones.Add(() => Poner(0, fragment, tag));
             return this;
         }
 
@@ -377,13 +372,10 @@ namespace AndroidX.AppCompat.App
 
             public Builder SetTitle(string title) { _dialogo.SetTitle(title); return this; }
             public Builder SetMessage(string message) { _dialogo.SetMessage(message); return this; }
-            public Builder SetCancelable(bool cancelable) { _dialogo.SetCancelable(cancelable); return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialogo.PonerBoton(-1, text, handler); return this; }
-            public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, Manejador(listener));
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _dialogo.PonerBoton(-2, text, handler); return this; }
             public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, Manejador(listener));
             public AlertDialog Create() => _dialogo;
-            public AlertDialog Show() { _dialogo.Show(); return _dialogo; }
         }
     }
 }
@@ -453,24 +445,20 @@ namespace Google.Android.Material.Navigation
 
         public NavigationView(Context context) : base(context) { }
 
-        public IMenu Menu => Elementos;
-
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
         internal void Elegir(IMenuItem item)
         {
-            NavigationItemSelected?.Invoke(this, new NavigationItemSelectedEventArgs(true, item));
+            NavigationItemSelected?.Invoke(this, new NavigationItemSelectedEventArgs(item));
         }
 
         public class NavigationItemSelectedEventArgs : EventArgs
         {
-            public NavigationItemSelectedEventArgs(bool handled, IMenuItem menuItem)
+            public NavigationItemSelectedEventArgs(IMenuItem menuItem)
             {
-                Handled = handled;
                 MenuItem = menuItem;
             }
 
-            public bool Handled { get; set; }
             public IMenuItem MenuItem { get; }
         }
     }

@@ -56,12 +56,7 @@ namespace Java.IO
         }
     }
 
-    public class FilterInputStream : InputStream
-    {
-        protected FilterInputStream(Stream flujo) : base(flujo) { }
-    }
-
-    public class BufferedInputStream : FilterInputStream
+    public class BufferedInputStream : InputStream
     {
         public BufferedInputStream(Stream @in, int size) : base(new BufferedStream(@in, size)) { }
     }

@@ -5,14 +5,7 @@ namespace Java.Lang
 {
     public class Object : IDisposable
     {
-        public Object() { }
-
-        public void Dispose()
-        {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing) { }
+        public void Dispose() { }
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
 

@@ -1,18 +1,10 @@
-// Stands in for Java.Lang (Mono.Android), all but Object: Throwable, Exception, Thread, JavaSystem.
+// Stands in for Java.Lang (Mono.Android), all but Object: Exception, Thread, JavaSystem.
 using System;
 
 namespace Java.Lang
 {
-    public class Throwable : System.Exception
+    public class Exception : System.Exception
     {
-        public Throwable() { }
-        public Throwable(string message) : base(message) { }
-        public Throwable(string message, System.Exception innerException) : base(message, innerException) { }
-    }
-
-    public class Exception : Throwable
-    {
-        public Exception() { }
         public Exception(string message) : base(message) { }
         public Exception(string message, System.Exception innerException) : base(message, innerException) { }
     }

@@ -24,8 +24,8 @@ namespace Plugin.Media
 
         static MediaFile FotoPendiente()
         {
-            string ruta = Android.Consola.FotoPendiente;
-            Android.Consola.FotoPendiente = null;
+            string ruta = Android.Dispositivo.FotoPendiente;
+            Android.Dispositivo.FotoPendiente = null;
             return ruta == null ? null : new MediaFile(ruta);
         }
     }
@@ -54,10 +54,7 @@ namespace Plugin.Media.Abstractions
 
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
-        Full
+        Medium = 1
     }
 
     public class PickMediaOptions
@@ -66,14 +63,10 @@ namespace Plugin.Media.Abstractions
         public int CompressionQuality { get; set; }
     }
 
-    public class StoreMediaOptions
+    public class StoreCameraMediaOptions
     {
         public string Directory { get; set; }
         public string Name { get; set; }
-    }
-
-    public class StoreCameraMediaOptions : StoreMediaOptions
-    {
         public PhotoSize PhotoSize { get; set; }
         public int CompressionQuality { get; set; }
     }

@@ -11,7 +11,7 @@ namespace RestSharp.Portable
     public interface IRestRequest
     {
         string Resource { get; }
-        Method Method { get; set; }
+        Method Method { get; }
         object Body { get; }
         IRestRequest AddBody(object obj);
     }
@@ -33,8 +33,8 @@ namespace RestSharp.Portable
             Method = method;
         }
 
-        public string Resource { get; private set; }
-        public Method Method { get; set; }
+        public string Resource { get; }
+        public Method Method { get; }
         public object Body { get; private set; }
 
         public IRestRequest AddBody(object obj)

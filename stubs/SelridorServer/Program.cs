@@ -82,7 +82,7 @@ namespace SelridorServer
             try
             {
                 lock (d)
-                    res = Ejecutar(s[0].ToLowerInvariant(), s, cuerpo, HttpMethods.IsPost(ctx.Request.Method));
+                    res = Ejecutar(s[0].ToLowerInvariant(), s, cuerpo);
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ namespace SelridorServer
             return Results.Text(JsonConvert.SerializeObject(res), "application/json; charset=utf-8", Encoding.UTF8);
         }
 
-        private object Ejecutar(string op, string[] s, string cuerpo, bool post)
+        private object Ejecutar(string op, string[] s, string cuerpo)
         {
             string S(int i) => i < s.Length ? s[i] : "";
             long L(int i) => long.TryParse(S(i), out long v) ? v : 0;
@@ -101,7 +101,7 @@ namespace SelridorServer
             switch (op)
             {
                 case "check":
-                    return post ? new CallResult(false) : (object)true;
+                    return true;
                 case "login":
                     var u = d.Cuentas.FirstOrDefault(c => c.Activo && Igual(c.Usuario.Login, S(2).Trim()) && c.Password == S(3) && Igual(c.Empresa, S(1)));
                     return u == null ? Error(MsgCredenciales) : Lista(new[] { u.Usuario });
@@ -114,7 +114,6 @@ namespace SelridorServer
                 case "enviardeposito":
                     return EnviarDeposito(Leer<NuevoDepositoRequestData>(cuerpo));
                 case "notifdocs":
-                case "enviarnotifdocnoenviados":
                     return NotificarDocs(Leer<NotifDocsRequestData>(cuerpo));
                 case "enviardevolucion":
                 case "calcmontopromociondevolucion":
@@ -207,7 +206,6 @@ namespace SelridorServer
                 case "getpromoscc":
                     return Lista(d.PromosCatCliente);
                 case "getpromoscientes":
-                case "getpromosclientes":
                     return Lista(d.PromosCliente);
                 case "getpromosubic":
                     return Lista(d.PromosUbicacion);
@@ -251,32 +249,25 @@ namespace SelridorServer
                     return Lista(Cobros(cu, B(2), B(3), B(4), I(5), I(6)).SelectMany(x => x.FormasPago).GroupBy(x => new { x.CodFormaPago, x.CodMoneda })
                         .Select(x => new CFormaPago { CodFormaPago = x.Key.CodFormaPago, DescFormaPago = x.First().DescFormaPago, CodMoneda = x.Key.CodMoneda, DescMoneda = x.First().DescMoneda, Monto = x.Sum(y => y.Monto), MontoNacional = x.Sum(y => y.MontoNacional) }));
 
-                case "getdetallefactura":
                 case "getpagosdetallefactura":
                     var pf = d.Pedidos.FirstOrDefault(x => x.FacturaId == L(2));
                     return Lista((pf?.Detalles ?? new List<PedidoDetalleDTO>()).Select(x => new CDetalleFactura { NombreProducto = x.NombreProducto, Cantidad = x.CantidadOrdenada, Bonificado = x.CantidadBonificada, Promocion = x.CantidadPromocion, Precio = x.Precio, Impuesto = x.Impuesto, Total = x.Total }));
-                case "getfacturascliente":
                 case "traerfacturascliente":
                     var hf = Sucursales(L(2), B(5));
                     return Lista(d.Facturas.Where(x => hf.Contains(x.SucursalId) && EnRango(x.Fecha, I(3), I(4)) && (!B(6) || x.Saldo > 0) && Estado(x.CodEstado, S(7)))
                         .Select(Dias).OrderBy(x => x.Fecha));
-                case "getnotasdebitocliente":
                 case "traernotasdebitocliente":
                     var hd = Sucursales(L(2), B(5));
                     return Lista(NotasDebito(d.NotasDebito.Where(x => hd.Contains(x.SucursalId) && EnRango(x.Fecha, I(3), I(4)) && Estado(x.CodEstado, S(6)))));
-                case "getnotascreditocliente":
                 case "traernotascreditocliente":
                     var hc = Sucursales(L(2), B(5));
                     return Lista(d.NotasCredito.Where(x => hc.Contains(x.SucursalId) && EnRango(x.Fecha, I(3), I(4)) && Estado(x.CodEstado, S(6))));
-                case "getvencidos":
                 case "getvencidoscliente":
                     return Lista(Vencidos(L(2)));
-                case "getproductosmascompradoscliente":
                 case "traerproductosmascompradoscliente":
                     return Lista(Facturados(L(2), I(3), I(4)).SelectMany(x => x.Detalles).GroupBy(x => x.objProductoID)
                         .Select(x => new { P = d.Productos.FirstOrDefault(p => p.Id == x.Key), Cantidad = x.Sum(y => y.CantidadOrdenada) })
                         .Select(x => new CCProductoMasComprado { Codigo = x.P?.Codigo, Nombre = x.P?.Nombre, Cantidad = x.Cantidad }).OrderByDescending(x => x.Cantidad));
-                case "getpedidoscliente":
                 case "traerpedidoscliente":
                     return Lista(d.Pedidos.Select(x => x.Pedido).Where(x => x.objSucursalID == L(2) && EnRango(x.Fecha, I(3), I(4)) && Estado(x.CodEstado, s[s.Length - 1]))
                         .OrderByDescending(x => x.Fecha)
