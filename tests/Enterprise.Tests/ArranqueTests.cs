@@ -71,7 +71,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     db.Insert(new SfaPedido { CodEstado = "REGISTRADO", Fecha = DateTime.Today.AddDays(-5).ToInt(), NumeroMovil = 4, Total = 150 });
 
                 t.Ejecutar("type user_login vend1", "type password mala", "tap sign_in_button");
@@ -136,7 +136,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                 {
                     db.Insert(new SfaPedido { CodEstado = "REGISTRADO", Fecha = DateTime.Today.ToInt(), Total = 100 });
                     db.Insert(new SfaPedido { CodEstado = "REGISTRADO", Fecha = DateTime.Today.ToInt(), Total = 50.5m });

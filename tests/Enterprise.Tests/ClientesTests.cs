@@ -19,12 +19,6 @@ namespace Enterprise.Tests
             return t;
         }
 
-        private static void ConfigurarImpresora(Telefono t)
-        {
-            t.Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
-                "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
-        }
-
         [Fact]
         public void Job096_Clientes_ListaYBusqueda()
         {
@@ -92,7 +86,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive");
                 Assert.Contains("[TextView txtSaldo] 4,261.50", t.Pantalla);
                 Assert.Contains("[TextView txtSaldoNotasDebito] 0.00", t.Pantalla);
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     Assert.Equal(800m, db.Table<FacturaDTO>().ToList().Single(x => x.NoFactura == "90001").Saldo);
             }
         }
@@ -178,7 +172,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("menu action_print");
                 Assert.Contains("No se ha configurado ninguna impresora", t.Pantalla);
 
-                ConfigurarImpresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_clientes", "tap VClientes_ListView 0 imgCmdVencido", "menu action_print");
                 Assert.Contains("Cliente : SUC. NORTE/FARMACIA CENTRAL", t.Impreso);
                 var vence = DateTime.Today.AddDays(-10).ToString("dd/MM/yy");
@@ -211,7 +205,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                ConfigurarImpresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_inicio", "tap imgVentas", "menu action_hoy");
                 Assert.Contains("[TextView tvInfo] No hay ventas registradas.", t.Pantalla);
                 Assert.Contains("No hay registros para imprimir", t.Ejecutar("menu action_print"));
@@ -242,7 +236,7 @@ namespace Enterprise.Tests
                     Recibo = new ReciboColectorDTO { Numero = 7002, Fecha = long.Parse(DateTime.Today.AddDays(-3).ToString("yyyyMMdd") + "100000"), TotalRecibo = 3662, NombreCliente = "PRINCIPAL/DISTRIBUIDORA LA PAZ", CodEstado = "PAGADO" },
                     FormasPago = { new ReciboDetFormaPagoDTO { CodFormaPago = "EFEC", DescFormaPago = "Efectivo", CodMoneda = "USD", DescMoneda = "Dólares", Monto = 100, MontoNacional = 3662 } }
                 });
-                ConfigurarImpresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_inicio", "tap imgCartera", "menu action_cobro_dia");
                 Assert.Contains("[TextView txtLabelCobros] RECIBOS (1)", t.Pantalla);
                 Assert.Contains("[TextView tvRecibo] 7001", t.Pantalla);

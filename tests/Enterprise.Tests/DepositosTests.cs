@@ -184,7 +184,7 @@ namespace Enterprise.Tests
 
         private static SccDepositoBanco[] Guardados(Telefono t)
         {
-            using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+            using (var db = t.Db())
                 return db.Table<SccDepositoBanco>().ToArray();
         }
     }

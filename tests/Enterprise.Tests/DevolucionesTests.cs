@@ -26,23 +26,12 @@ namespace Enterprise.Tests
                 "type tvDevolver 5", "tap imgAceptar", "back");
         }
 
-        private static void Impresora(Telefono t)
-        {
-            t.Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
-                "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
-        }
-
-        private static SQLiteConnection Db(Telefono t)
-        {
-            return new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3"));
-        }
-
         [Fact]
         public void Job77_Devoluciones_ListaYBusqueda()
         {
             using (var t = Telefono.EnInicio())
             {
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     db.Insert(new SivDevolucion { Referencia = 1201, NombreCliente = "C0001 - SUC. NORTE", CodEstado = "REGISTRADA", Fecha = DateTime.Now.ToLong(), Total = 10.5m });
                     db.Insert(new SivDevolucion { Referencia = 1202, NombreCliente = "C0002 - PRINCIPAL", CodEstado = "ENVIADA", NumeroCentral = 8000, Fecha = DateTime.Now.ToLong(), Total = 20 });
@@ -87,7 +76,7 @@ namespace Enterprise.Tests
 
                 t.Ejecutar("tap gridDetalle 0 tvLote", "type tvDevolver 7", "tap imgAceptar");
                 Assert.Contains("[TextView tvTotal] 700.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal(7, db.Table<SivDevolucionProductoLote>().Single().CantidadDevuelta);
             }
         }
@@ -101,7 +90,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("back", "tap listDevoluciones 0 imgCmdBorrar", "button positive");
                 Assert.Contains("La devolución ha sido eliminada.", t.Pantalla);
                 Assert.Contains("[TextView lblCuentaDevs] 0 Devoluciones (0.00)", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.Empty(db.Table<SivDevolucion>().ToList());
                     Assert.Empty(db.Table<SivDevolucionProducto>().ToList());
@@ -115,7 +104,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                Impresora(t);
+                t.ConfigurarImpresora();
                 NuevaDevolucion(t);
                 t.Ejecutar("back", "tap listDevoluciones 0 imgCmdEnviar", "button positive");
                 Assert.Contains("se le ha asignado el número 8001", t.Pantalla);
@@ -132,7 +121,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive");
                 Assert.Contains("La devolución ha sido enviada a la impresora.", t.Pantalla);
                 Assert.Contains("Pendiente de envio", t.Impreso);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.True(db.Table<SivDevolucion>().OrderByDescending(x => x.IdLocal).First().OffLine);
             }
         }
@@ -147,7 +136,7 @@ namespace Enterprise.Tests
                     "tap listDevoluciones 0 imgCmdPrint", "button positive");
                 Assert.Contains("No se ha configurado ninguna impresora", t.Pantalla);
 
-                Impresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_devoluciones", "tap listDevoluciones 0 imgCmdPrint", "button positive");
                 Assert.Contains("La devolución ha sido enviada a la impresora.", t.Pantalla);
                 Assert.Contains("REIMPRESION", t.Impreso);
@@ -190,7 +179,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("back", "menu mnuDevolucionBorrarFinalizados", "button positive");
                 Assert.Contains("Se han eliminado 1 devoluciones.", t.Pantalla);
                 Assert.Contains("[TextView lblCuentaDevs] 1 Devoluciones (500.00)", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.Equal("REGISTRADA", db.Table<SivDevolucion>().Single().CodEstado);
                     Assert.Single(db.Table<SivDevolucionProducto>().ToList());
@@ -224,7 +213,7 @@ namespace Enterprise.Tests
                 Assert.Contains("(*) Nota Inmediata", t.Pantalla);
                 Assert.Contains("[TextView tvTipo] Parcial", t.Pantalla);
                 Assert.Contains("dev_edit_menu_costo", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     var dev = db.Table<SivDevolucion>().Single();
                     Assert.Equal("DAÑADO", dev.CodMotivo);
@@ -265,7 +254,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("tap gridDetalle 0 imgCmdBorrar", "button positive");
                 Assert.Contains("PRODUCTOS DEVUELTOS (0)", t.Pantalla);
                 Assert.Contains("[TextView tvTotal] 0.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.All(db.Table<SivDevolucionProductoLote>().ToList(), x => Assert.True(x.Deleted));
             }
         }
@@ -305,7 +294,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("menu dev_edit_menu_notas", "type txtInput Cajas golpeadas", "tap imgAceptar");
                 Assert.Contains("Las notas han sido actualizadas.", t.Pantalla);
                 Assert.Contains("[TextView tvNotas] Cajas golpeadas", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal("Cajas golpeadas", db.Table<SivDevolucion>().Single().Nota);
             }
         }
@@ -324,7 +313,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView devolucion_ec_ve_txt_total] 400.00", t.Pantalla);
                 t.Ejecutar("menu MenuItemGuardar");
                 Assert.Contains("== MainActivity: Editar devolución ==", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     var dev = db.Table<SivDevolucion>().Single();
                     Assert.Equal(100, dev.MontoVinieta);
@@ -338,7 +327,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                Impresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_devoluciones", "menu mnuDevolucionNueva", "tap layNombreCliente", "item VClientes_ListView 0",
                     "tap tvMotivo", "item lvItems 2", "menu dev_edit_menu_enviar");
                 Assert.Contains("La devolución no tiene productos a devolver.", t.Pantalla);
@@ -365,7 +354,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                using (var db = Db(t))
+                using (var db = t.Db())
                     db.Execute("update Param set Valor = ? where Nombre = ?", "false", "PoliticaVencidosObligatoria");
                 t.Ejecutar("type user_login vend1", "type password 1234", "tap sign_in_button",
                     "menu home", "menu nav_devoluciones", "menu mnuDevolucionNuevaDevVencido", "tap layNombreCliente", "item VClientes_ListView 0",

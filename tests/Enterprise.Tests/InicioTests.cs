@@ -47,7 +47,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 4242, Total = 300 });
                 t.Datos.Pedidos.Add(new SelridorServer.PedidoGuardado { Vendedor = "vend1",
                     Pedido = new PedidoDTO { Id = 42, NumeroMovil = 4242, NumeroCentral = 9042, CodEstado = "RECHAZADO", DescEstado = "Rechazado", Total = 300 } });
@@ -58,7 +58,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvCantAP] 0", t.Pantalla);
                 Assert.Contains("[TextView tvCantRE] 1", t.Pantalla);
                 Assert.Contains("Aprobado=0, Rechazado=300", t.Pantalla);
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                 {
                     var p = db.Table<SfaPedido>().Single();
                     Assert.Equal(("RECHAZADO", 9042), (p.CodEstado, p.NumeroCentral));
@@ -71,7 +71,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                 {
                     db.Insert(new SccReciboColector { Id = 77, CodEstado = "PAGADO", Fecha = DateTime.Now.ToLong(), TotalRecibo = 500 });
                     db.Insert(new SccReciboColector { Id = 78, CodEstado = "REGISTRADO", Fecha = DateTime.Now.ToLong(), TotalRecibo = 20 });
@@ -84,7 +84,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvCantPA_R] 0", t.Pantalla);
                 Assert.Contains("[TextView tvCantAN_R] 1", t.Pantalla);
                 Assert.Contains("[TextView tvCantEL_R] 1", t.Pantalla);
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     Assert.Equal("ANULADO", db.Table<SccReciboColector>().Single(x => x.Id == 77).CodEstado);
             }
         }

@@ -25,15 +25,9 @@ namespace Enterprise.Tests
 
         static string Enviar(Telefono t) => t.Ejecutar("menu action_enviarPedido", "button positive");
 
-        static void ConfigurarImpresora(Telefono t)
-        {
-            t.Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
-                "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
-        }
-
         static T[] Tabla<T>(Telefono t) where T : new()
         {
-            using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+            using (var db = t.Db())
                 return db.Table<T>().ToArray();
         }
 
@@ -195,7 +189,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button negative", "back", "tap listViewPedidos 0 cmdprint_comando", "button positive");
                 Assert.Contains("No se ha configurado ninguna impresora", t.Pantalla);
 
-                ConfigurarImpresora(t);
+                t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
                 Assert.Contains("El pedido ha sido enviado a la impresora.", t.Pantalla);
                 Assert.Contains("P001 ACETAMINOFEN", t.Impreso);
@@ -414,7 +408,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                ConfigurarImpresora(t);
+                t.ConfigurarImpresora();
                 NuevoPedido(t, 0, (0, 10));
                 Enviar(t);
                 t.Ejecutar("button negative", "menu action_imprimir");

@@ -64,7 +64,7 @@ namespace Enterprise.Tests
                 Assert.DoesNotContain("P001", t.Pantalla);
                 Assert.Contains("[TextView txtExistencia] 40", t.Pantalla);
                 Assert.DoesNotContain("Refrescando", t.Pantalla);
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     Assert.Equal(40, db.ExecuteScalar<int>("select Disponible from ExistenciaDTO where IdProducto = 5"));
             }
         }
@@ -87,7 +87,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                 {
                     db.Execute("delete from ProductoEspecialidadDTO where ProductoId = 3");
                     db.Execute("update ProductoDTO set NombreGenerico = ' ' where Id = 3");
@@ -139,7 +139,7 @@ namespace Enterprise.Tests
 
                 // Without a picture, or flagged with one that was not synced, the list shows the placeholder and the card
                 // an empty thumbnail that does not open the image.
-                using (var db = new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3")))
+                using (var db = t.Db())
                     db.Execute("delete from SfaProductoImagen where ProductoId = 2");
                 t.Ejecutar("back", "back", "type txtBuscar ibu");
                 Assert.Contains("[ImageView imgProducto] <noimagenproducto120x120>", t.Pantalla);

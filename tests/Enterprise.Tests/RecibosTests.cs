@@ -18,7 +18,7 @@ namespace Enterprise.Tests
         private static Telefono Recibo()
         {
             var t = Telefono.EnInicio();
-            using (var db = Db(t))
+            using (var db = t.Db())
                 db.Insert(new PreferenciasDTO { PrinterName = "Zebra ZQ520", TipoImpresora = "Genérica" });
             t.Ejecutar("menu home", "menu nav_recibos", "menu menu_add", "tap layNombreCliente", "item VClientes_ListView 0");
             return t;
@@ -42,11 +42,6 @@ namespace Enterprise.Tests
             Efectivo(t);
             t.Ejecutar("menu mnu_recibo_enviar", "button positive", "button positive", "button positive", "back");
             return t;
-        }
-
-        private static SQLiteConnection Db(Telefono t)
-        {
-            return new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3"));
         }
 
         [Fact]
@@ -83,7 +78,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView txtLabelFacturas] FACS (1)", t.Pantalla);
                 Assert.Contains("[TextView tvTipoPago] Abono", t.Pantalla);
                 Assert.Contains("[TextView tvMtoNeto] 1,000.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal(1000m, db.Table<SccReciboDetFactura>().Single().Monto);
             }
         }
@@ -103,7 +98,7 @@ namespace Enterprise.Tests
                 File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
                 t.Ejecutar("photo " + png, "tap imgCamera", "tap imgAceptar");
                 Assert.Contains("[TextView txtLabelPago] PAGOS (1)", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     var fp = db.Table<SccReciboDetFormaPago>().Single();
                     Assert.Equal("555", fp.Numero);
@@ -142,7 +137,7 @@ namespace Enterprise.Tests
         {
             using (var t = Enviado())
             {
-                using (var db = Db(t))
+                using (var db = t.Db())
                     db.Insert(new SccReciboColector { CodEstado = "REGISTRADO", Fecha = DateTime.Now.ToLong(), Referencia = 130, NombreCliente = "OTRO CLIENTE", TotalRecibo = 10 });
                 t.Ejecutar("back", "menu home", "menu nav_recibos");
                 Assert.Contains("[TextView txtCuentaRegistros] 2 Recibos (4,906.00)", t.Pantalla);
@@ -178,7 +173,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive");
                 Assert.Contains("El recibo ha sido eliminado.", t.Pantalla);
                 Assert.Contains("[TextView txtCuentaRegistros] 0 Recibos (0.00)", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.Empty(db.Table<SccReciboColector>());
                     Assert.Empty(db.Table<SccReciboDetFactura>());
@@ -200,7 +195,7 @@ namespace Enterprise.Tests
                 Assert.Contains("se le ha asignado el número 7002", t.Pantalla);
                 Assert.Contains("[TextView tvNumero] 00007002", t.Pantalla);
                 Assert.Equal(3896m, t.Datos.Facturas.Single(x => x.NoFactura == "90001").Saldo);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal(3896m, db.Table<FacturaDTO>().ToList().Single(x => x.NoFactura == "90001").Saldo);
                 t.Ejecutar("button positive");
                 Assert.Contains("Abono/cancelacion", t.Impreso);
@@ -262,7 +257,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive");
                 Assert.Contains("[TextView txtLabelFacturas] FACS\n", t.Pantalla);
                 Assert.Contains("[TextView tvMtoNeto] 0.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetFactura>());
             }
         }
@@ -272,7 +267,7 @@ namespace Enterprise.Tests
         {
             using (var t = Recibo())
             {
-                using (var db = Db(t))
+                using (var db = t.Db())
                     db.Insert(new ClienteDescuentoProveedorDTO { SucursalId = 1001, ObjProveedorID = 2, PrcDescuento = 2 });
                 Factura(t, 1, "3461.50");
                 Assert.Contains("[TextView tvDescPP] 69.23", t.Pantalla);
@@ -298,7 +293,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoND] 250.00", t.Pantalla);
                 t.Ejecutar("tap listViewNDs 0 imgCmdBorrar", "button positive");
                 Assert.Contains("[TextView txtLabelNDs] NDS\n", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetND>());
             }
         }
@@ -316,7 +311,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoNeto] 4,596.00", t.Pantalla);
                 t.Ejecutar("tap listViewNCs 0 imgCmdBorrar", "button positive");
                 Assert.Contains("[TextView tvMtoNeto] 4,896.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetNC>());
             }
         }
@@ -335,7 +330,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoTotal] 1,000.00", t.Pantalla);
                 t.Ejecutar("tap listViewPago 0 imgCmdBorrar", "button positive");
                 Assert.Contains("[TextView tvMtoTotal] 0.00", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetFormaPago>());
             }
         }
@@ -354,7 +349,7 @@ namespace Enterprise.Tests
                 Assert.Contains("El pago del monto especificado ha sido aplicado.", t.Pantalla);
                 Assert.Contains("[TextView txtLabelFacturas] FACS (2)", t.Pantalla);
                 Assert.Contains("[TextView txtLabelNDs] NDS\n", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal(5000m, db.Table<SccReciboDetFactura>().ToList().Sum(x => x.Monto));
             }
         }
@@ -383,7 +378,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
                 Assert.Contains("La aplicación de descuento ocasional ha sido autorizada.", t.Pantalla);
                 Assert.Contains("mnu_desaplic_desc_oca", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal("K123", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
 
                 t.Ejecutar("button positive", "tap listViewFacturas 0 layItem", "type txtPrcDescOca 5", "tap imgAceptar");
@@ -409,7 +404,7 @@ namespace Enterprise.Tests
                 Assert.Contains("!Favor ingresar clave de autorización.", t.Pantalla);
                 t.Ejecutar("type txtClave K999", "tap imgAceptar");
                 Assert.Contains("La aplicación de descuento ocasional ha sido habilitada.", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal("K999", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
             }
         }
@@ -424,7 +419,7 @@ namespace Enterprise.Tests
                 Assert.Contains("El impuesto ha sido exonerado.", t.Pantalla);
                 Assert.Contains("[TextView tvMtoExento] 451.50", t.Pantalla);
                 Assert.Contains("mnu_recibo_cobrar_imp", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal("DGI-77", db.Table<SccReciboColector>().Single().AutorizacionDGI);
                 t.Ejecutar("button positive", "menu mnu_recibo_cobrar_imp", "button positive");
                 Assert.Contains("[TextView tvMtoExento] 0.00", t.Pantalla);
@@ -440,7 +435,7 @@ namespace Enterprise.Tests
                 Factura(t, 0, "4896");
                 t.Ejecutar("menu mnu_recibo_editar_notas", "type txtInput entregar en caja", "tap imgAceptar");
                 Assert.Contains("Las notas han sido actualizadas.", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                     Assert.Equal("entregar en caja", db.Table<SccReciboColector>().Single().Notas);
                 Efectivo(t);
                 t.Ejecutar("menu mnu_recibo_enviar", "button positive");

@@ -14,7 +14,6 @@ namespace Enterprise.Tests
     /// </summary>
     public class SincronizacionTests
     {
-        static SQLiteConnection Db(Telefono t) => new SQLiteConnection(Path.Combine(t.Dir, "localdb.db3"));
 
         [Fact]
         public void Job10_Menu_SincronizacionConfiguracionYPreferencias()
@@ -43,7 +42,7 @@ namespace Enterprise.Tests
                 Assert.Contains("Productos: ", t.Pantalla);
                 Assert.Contains("Datos transferidos a la estructura definitiva", t.Pantalla);
                 Assert.Contains("[Button cmdVolver] Volver", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.NotNull(db.Table<Settings>().First().UltFechaSync);
                     Assert.Equal(t.Datos.Productos.Count, db.Table<ProductoDTO>().Count());
@@ -71,7 +70,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("button positive", "check chkSyncClientes", "tap cmdSyncEjecutar");
                 Assert.Contains("Documentos de clientes: ", t.Pantalla);
                 Assert.DoesNotContain("Productos: ", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.Equal("FARMACIA RENOVADA", db.Table<ClienteDTO>().First(x => x.IdSucursal == 1001).NombreCliente);
                     Assert.DoesNotContain(db.Table<ProductoDTO>().ToList(), x => x.Nombre == "PRODUCTO RENOMBRADO");
@@ -86,7 +85,7 @@ namespace Enterprise.Tests
             using (var t = Telefono.EnInicio())
             {
                 DateTime? antes;
-                using (var db = Db(t))
+                using (var db = t.Db())
                     antes = db.Table<Settings>().First().UltFechaSync;
                 t.Datos.Catalogos.Remove("TipoPrecio");
                 t.Datos.Clientes.First(x => x.IdSucursal == 1001).NombreCliente = "FARMACIA RENOVADA";
@@ -95,7 +94,7 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView txtSyncError] Error en el paso 'Catálogos básicos': Catálogo desconocido: TipoPrecio", t.Pantalla);
                 Assert.DoesNotContain("cmdVolver", t.Pantalla);
                 Assert.DoesNotContain("Datos transferidos", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     Assert.Equal(antes, db.Table<Settings>().First().UltFechaSync);
                     Assert.Equal(3, db.Table<TipoPrecio>().Count());
@@ -144,7 +143,7 @@ namespace Enterprise.Tests
                 Assert.Contains("Por favor seleccione el tipo de impresora.", t.Pantalla);
                 t.Ejecutar("button positive", "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
                 Assert.Contains("== MainActivity: Inicio ==", t.Pantalla);
-                using (var db = Db(t))
+                using (var db = t.Db())
                 {
                     var p = db.Table<PreferenciasDTO>().Single();
                     Assert.Equal(("Zebra ZQ520", "Genérica"), (p.PrinterName, p.TipoImpresora));
@@ -166,7 +165,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                using (var db = Db(t))
+                using (var db = t.Db())
                     db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 5, objSucursalID = 1001, Total = 100 });
                 t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
                 Assert.Contains("No se ha configurado ninguna impresora en las preferencias.", t.Pantalla);

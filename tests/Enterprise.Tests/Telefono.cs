@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using SQLite;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -70,6 +71,23 @@ namespace Enterprise.Tests
             foreach (var c in comandos)
                 Pantalla = Consola.Ejecutar(c);
             return Pantalla;
+        }
+
+        /// <summary>
+        /// The phone's own database, as the app leaves it.
+        /// </summary>
+        public SQLiteConnection Db()
+        {
+            return new SQLiteConnection(Path.Combine(Dir, "localdb.db3"));
+        }
+
+        /// <summary>
+        /// Chooses the paired printer, type "Genérica", in Preferencias.
+        /// </summary>
+        public void ConfigurarImpresora()
+        {
+            Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
+                "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
         }
 
         public string Impreso
