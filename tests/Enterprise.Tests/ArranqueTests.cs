@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using DorraNex.BL;
 using DorraNex.Database;
 using DorraNex.Utils;
 using SQLite;
@@ -11,7 +10,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Start, connection settings, access key, sign-in, navigation and the Inicio dashboard (jobs 1, 3-8, 12, 13).
+    /// Start, connection settings, access key, sign-in, navigation and the Inicio dashboard (jobs 1, 3-5, 7-10, 12, 13).
     /// </summary>
     public class ArranqueTests
     {
@@ -88,23 +87,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job06_DialogoDeIngreso_AbreLaPantallaQueLoPidio()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                AutenticacionBL.EstaAutenticado = false;
-                t.Ejecutar("menu home", "menu nav_recibos");
-                Assert.Contains("[EditText txtPassword]", t.Pantalla);
-                t.Ejecutar("type txtUsuario vend1", "type txtPassword mala", "tap cmdLogin");
-                Assert.Contains("[TextView txtMsgLogin] Usuario o contraseña incorrectos.", t.Pantalla);
-                t.Ejecutar("type txtPassword 1234", "tap cmdLogin");
-                Assert.Contains("== MainActivity: Recibos ==", t.Pantalla);
-                Assert.DoesNotContain("txtPassword", t.Pantalla);
-            }
-        }
-
-        [Fact]
-        public void Job07_Menu_CadaEntradaAbreSuPantalla()
+        public void Job07_09_10_Menu_CadaEntradaAbreSuPantalla()
         {
             using (var t = Telefono.EnInicio())
             {

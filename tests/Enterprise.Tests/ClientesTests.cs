@@ -8,7 +8,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Clientes, the client card and the client and seller queries (jobs 96-105, 110-112).
+    /// Clientes, the client card and the client and seller queries (jobs 52, 96-105, 110-112).
     /// </summary>
     public class ClientesTests
     {
@@ -195,7 +195,7 @@ namespace Enterprise.Tests
                 Assert.Contains("== MainActivity: Productos más comprados ==", t.Pantalla);
                 Assert.Contains("[ListView lvDetalle] 4 filas", t.Pantalla);
                 var filas = t.Pantalla.Substring(t.Pantalla.IndexOf("[ListView lvDetalle]"));
-                Assert.True(filas.IndexOf("P001") < filas.IndexOf("P004"));
+                Assert.InRange(filas.IndexOf("P001"), 0, filas.IndexOf("P004"));
                 Assert.Contains("[TextView tvCant] 30", filas);
             }
         }
@@ -254,7 +254,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job112_TasasDeCambio()
+        public void Job52_112_TasasDeCambioDesdeRecibos()
         {
             using (var t = Telefono.EnInicio())
             {

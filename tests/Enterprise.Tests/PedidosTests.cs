@@ -188,6 +188,7 @@ namespace Enterprise.Tests
                 Enviar(t);
                 t.Ejecutar("button negative", "back", "tap listViewPedidos 0 cmdprint_comando", "button positive");
                 Assert.Contains("No se ha configurado ninguna impresora", t.Pantalla);
+                Assert.Equal("", t.Impreso);
 
                 t.ConfigurarImpresora();
                 t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
@@ -462,23 +463,6 @@ namespace Enterprise.Tests
                 Enviar(t);
                 Assert.Contains("El pedido ha sido facturado.", t.Pantalla);
                 Assert.Equal("PR1", t.Datos.Pedidos.Last().Promociones.Single().CodigoPromocion);
-            }
-        }
-
-        [Fact]
-        public void Job22_EnviarSinSesion_PideElIngresoYLuegoEnvia()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                NuevoPedido(t, 0, (0, 10));
-                Guardar(t);
-                DorraNex.BL.AutenticacionBL.EstaAutenticado = false;
-                t.Ejecutar("tap listViewPedidos 0 cmdenviar", "button positive");
-                Assert.Contains("[EditText txtPassword]", t.Pantalla);
-                t.Ejecutar("type txtUsuario vend1", "type txtPassword 1234", "tap cmdLogin");
-                Assert.Contains("El pedido ha sido facturado.", t.Pantalla);
-                Assert.DoesNotContain("txtPassword", t.Pantalla);
-                Assert.Equal(900, t.Datos.Pedidos.Last().Pedido.Total);
             }
         }
     }

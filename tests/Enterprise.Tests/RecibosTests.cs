@@ -10,7 +10,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Receipts: the list and the receipt editor (jobs 44-53, 55-76).
+    /// Receipts: the list and the receipt editor (jobs 44-51, 53, 55-76).
     /// </summary>
     public class RecibosTests
     {
@@ -224,13 +224,11 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job52_53_Tasas_FichaYCxC()
+        public void Job53_FichaYCxC()
         {
             using (var t = Enviado())
             {
-                t.Ejecutar("menu menu_consulta_tasas");
-                Assert.Contains("[TextView tvTasa] 36.62", t.Pantalla);
-                t.Ejecutar("back", "tap recibosListView 0 imgCmdFicha");
+                t.Ejecutar("tap recibosListView 0 imgCmdFicha");
                 Assert.Contains("== MainActivity: Ficha del cliente ==", t.Pantalla);
                 Assert.Contains("[TextView txtSaldo] 3,461.50", t.Pantalla);
                 t.Ejecutar("back", "tap recibosListView 0 imgCmdCxC");

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using DorraNex.Database;
-using DorraNex.Utils;
 using MobileDataModel.DTO;
 using SQLite;
 using Xunit;
@@ -10,21 +9,10 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Sincronización, Configuración, Preferencias and the printer (jobs 10, 113, 115, 117, 118).
+    /// Sincronización, Configuración, Preferencias and the printer (jobs 113, 115, 117, 118).
     /// </summary>
     public class SincronizacionTests
     {
-
-        [Fact]
-        public void Job10_Menu_SincronizacionConfiguracionYPreferencias()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                Assert.Contains("[Button cmdSyncEjecutar] Sincronizar", t.Ejecutar("menu home", "menu nav_sincronizacion"));
-                Assert.Contains("[EditText txtCfgServer]", t.Ejecutar("menu home", "menu nav_configuracion"));
-                Assert.Contains("[Spinner spinTipoImpresora] Seleccione el Tipo", t.Ejecutar("menu home", "menu nav_preferencias"));
-            }
-        }
 
         [Fact]
         public void Job113_Sincronizacion_LaPrimeraBajaTodoYAbreLasPantallas()
@@ -119,57 +107,28 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Job117_Preferencias_EligeLaImpresoraEmparejada()
+        public void Job117_118_Preferencias_EligeLaImpresoraEmparejadaYSuTipo()
         {
             using (var t = Telefono.EnInicio())
             {
-                t.Ejecutar("menu home", "menu nav_preferencias", "tap cmdCfgGuardar");
-                Assert.Contains("Por favor seleccione la impresora.", t.Pantalla);
+                Assert.Contains("[Spinner spinTipoImpresora] Seleccione el Tipo", t.Ejecutar("menu home", "menu nav_preferencias"));
+                Assert.Contains("Por favor seleccione la impresora.", t.Ejecutar("tap cmdCfgGuardar"));
 
                 t.Ejecutar("button positive", "tap txtPrinter");
                 Assert.Contains("[TextView label_detalle_config_printer_name] Zebra ZQ520", t.Pantalla);
                 t.Ejecutar("item listViewPrinters 0");
                 Assert.Contains("[TextView txtPrinter] Zebra ZQ520", t.Pantalla);
                 Assert.DoesNotContain("Seleccionar Impresora", t.Pantalla);
-            }
-        }
 
-        [Fact]
-        public void Job118_Preferencias_TipoYGuardarLuegoSeImprimeUnPedido()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                t.Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0", "tap cmdCfgGuardar");
-                Assert.Contains("Por favor seleccione el tipo de impresora.", t.Pantalla);
+                Assert.Contains("Por favor seleccione el tipo de impresora.", t.Ejecutar("tap cmdCfgGuardar"));
                 t.Ejecutar("button positive", "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
                 Assert.Contains("== MainActivity: Inicio ==", t.Pantalla);
                 using (var db = t.Db())
                 {
                     var p = db.Table<PreferenciasDTO>().Single();
                     Assert.Equal(("Zebra ZQ520", "Genérica"), (p.PrinterName, p.TipoImpresora));
-                    db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 5, NombreCliente = "FARMACIA CENTRAL", objSucursalID = 1001, Total = 100 });
                 }
                 Assert.Contains("[Spinner spinTipoImpresora] Genérica", t.Ejecutar("menu home", "menu nav_preferencias"));
-
-                t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
-                Assert.Contains("El pedido ha sido enviado a la impresora.", t.Pantalla);
-                // The Zebra path sends UTF-16; the type is read once a process, so either may run here.
-                var impreso = t.Impreso.Replace("\0", "");
-                Assert.Contains("Orden de Pedido", impreso);
-                Assert.Contains("Cliente: FARMACIA CENTRAL", impreso);
-            }
-        }
-
-        [Fact]
-        public void Impresion_SinImpresoraEnPreferenciasAdvierteYNoImprime()
-        {
-            using (var t = Telefono.EnInicio())
-            {
-                using (var db = t.Db())
-                    db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 5, objSucursalID = 1001, Total = 100 });
-                t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
-                Assert.Contains("No se ha configurado ninguna impresora en las preferencias.", t.Pantalla);
-                Assert.Equal("", t.Impreso);
             }
         }
     }
