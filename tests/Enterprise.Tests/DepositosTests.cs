@@ -25,7 +25,8 @@ namespace Enterprise.Tests
                 Nuevo(t, 1, 0, "150.50", "MIN-1");
                 Nuevo(t, 2, 1, "100", "MIN-2");
                 Assert.Contains("[TextView depositos_txt_count] 2 Depósitos (250.50)", t.Pantalla);
-                Assert.True(t.Pantalla.IndexOf("BAC Credomatic") < t.Pantalla.IndexOf("Banco de la Producción"), "el más nuevo va primero");
+                // The newest goes first.
+                Assert.InRange(t.Pantalla.IndexOf("BAC Credomatic"), 0, t.Pantalla.IndexOf("Banco de la Producción"));
 
                 t.Ejecutar("type editTextBuscar bac");
                 Assert.Contains("[TextView depositos_txt_count] 1 Depósitos (100.00)", t.Pantalla);

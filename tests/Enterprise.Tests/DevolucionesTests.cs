@@ -255,7 +255,7 @@ namespace Enterprise.Tests
                 Assert.Contains("PRODUCTOS DEVUELTOS (0)", t.Pantalla);
                 Assert.Contains("[TextView tvTotal] 0.00", t.Pantalla);
                 using (var db = t.Db())
-                    Assert.All(db.Table<SivDevolucionProductoLote>().ToList(), x => Assert.True(x.Deleted));
+                    Assert.Equal(new[] { true, true }, db.Table<SivDevolucionProductoLote>().ToList().Select(x => x.Deleted));
             }
         }
 
