@@ -166,9 +166,6 @@ namespace DorraNex.ViewModel
         /// </summary>
         public async Task BuscarPedido(int pedido, int factura)
         {
-            if (Detalles.Any(x => !x.Detalle.Deleted))
-                throw new BusinessException("No es posible traer un pedido a una devolución que ya tiene productos.");
-
             var res = await App.Srv.BuscarDevolucionDePedido(Devolucion.ObjSucursalID, pedido, factura);
             if (!res.Ok)
                 throw new BusinessException(res.Message);
