@@ -47,8 +47,7 @@ namespace DorraNex
         {
             get
             {
-                // Built and loaded only on first read, then shared for the rest of the process;
-                // nothing here ever resets it.
+                // Built and loaded on first read, then shared until LimpiarCaches drops it.
                 if (_listadoPedidos == null)
                 {
                     _listadoPedidos = new DorraNex.ViewModel.PedidoListadoVM();
@@ -62,7 +61,7 @@ namespace DorraNex
         {
             get
             {
-                // Built and loaded only on first read and kept afterwards, like ListadoPedidos.
+                // Built and loaded on first read and kept until LimpiarCaches, like ListadoPedidos.
                 if (_listadoDepositos == null)
                 {
                     _listadoDepositos = new DorraNex.ViewModel.DepositoBancoListadoVM();

@@ -160,7 +160,7 @@ namespace DorraNex.Service
         public async Task<bool> UserHasRol (string Rol)
         {
             // Role name is escaped; the answer is a bare boolean, read with a direct client like
-            // CheckOperatividad.
+            // PingService.
             var request = new RestRequest(string.Format("userHasRol/{0}/{1}", AutenticacionBL.Credentials, EscapeSegment(Rol)));
             var client = new RestClient(new Uri(GetServiceUrl()));
 
