@@ -156,8 +156,9 @@ namespace Android.App
                 Dispositivo.Dialogos.Remove(this);
             var fragmento = Fragmento;
             Fragmento = null;
+            // As on Android, the dialog's fragment is removed later (its onDismiss commits the removal).
             if (fragmento != null)
-                Dispositivo.EnUi(() => fragmento.FragmentManager?.Quitar(fragmento));
+                Dispositivo.Publicar(() => fragmento.FragmentManager?.Quitar(fragmento));
         }
 
         public void Cancel()

@@ -116,7 +116,7 @@ namespace Android
                         if (!(Buscar(p[1]) is TextView texto)) return "no se ve el campo " + p[1];
                         if (!texto.Enabled) return p[1] + " está inactivo";
                         int inicio = linea.IndexOf(p[1], linea.IndexOf("type") + 4) + p[1].Length;
-                        texto.Text = linea.Substring(Math.Min(inicio + 1, linea.Length));
+                        texto.Teclear(linea.Substring(Math.Min(inicio + 1, linea.Length)));
                         return null;
                     }
                 case "check" when p.Length == 2:

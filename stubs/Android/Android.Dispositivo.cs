@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -260,6 +261,8 @@ namespace Android
         void Correr()
         {
             SetSynchronizationContext(this);
+            // The app runs in the phone's locale, Spanish (Nicaragua); the threads and tasks it starts inherit it.
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("es-NI");
             foreach (var (accion, estado) in _cola.GetConsumingEnumerable())
             {
                 try

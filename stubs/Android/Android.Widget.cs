@@ -35,6 +35,8 @@ namespace Android.Widget
 
         internal string Error { get; private set; }
 
+        bool _errorPuesto;
+
         public InputTypes InputType { get; set; }
 
         public PaintFlags PaintFlags { get; set; }
@@ -50,6 +52,16 @@ namespace Android.Widget
         public void SetError(string error, Drawable icon)
         {
             Error = string.IsNullOrEmpty(error) ? null : error;
+            _errorPuesto = true;
+        }
+
+        /// <summary>Text typed by the user: as on Android, it clears the field's error unless the app sets one meanwhile.</summary>
+        internal void Teclear(string texto)
+        {
+            _errorPuesto = false;
+            Text = texto;
+            if (!_errorPuesto)
+                Error = null;
         }
 
         public void SetTextColor(Color color) { }

@@ -148,7 +148,7 @@ namespace AndroidX.Fragment.App
             if (Dialog != null)
                 Dialog.Dismiss();
             else
-                Android.Dispositivo.EnUi(() => FragmentManager?.Quitar(this));
+                Android.Dispositivo.Publicar(() => FragmentManager?.Quitar(this));
         }
 
         internal override void Mostrar(ViewGroup contenedor)

@@ -244,6 +244,7 @@ namespace Enterprise.Tests
                 t.Ejecutar("menu action_cobro_filtrosAvanzados", "tap layCobroConsultaFechaDesde", "date " + DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"),
                     "tap imgCobroConsultaRefrescar", "tap tabPagos");
                 Assert.Contains("[TextView txtLabelCobros] RECIBOS (2)", t.Pantalla);
+                Assert.Contains("Cobro del " + DateTime.Today.AddDays(-7).ToString("d/M/yyyy") + " al " + DateTime.Today.ToString("d/M/yyyy"), t.Pantalla);
                 Assert.Contains("[TextView tvMoneda] Dólares", t.Pantalla);
                 Assert.Contains("[TextView tvTotalConsultaCobroPagos] TOTAL: 4,862.00", t.Pantalla);
 

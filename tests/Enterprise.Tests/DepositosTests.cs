@@ -73,7 +73,8 @@ namespace Enterprise.Tests
                 Assert.Contains("toast: Seleccione la entidad bancaria.", t.Pantalla);
                 t.Ejecutar("select spinEntidadBancaria 2", "select spinMoneda 1", "type txtMtoPagar  ", "tap imgAceptar");
                 Assert.Contains("!Ingrese el monto del depósito.", t.Pantalla);
-                Assert.Contains("!Ingrese el número de minuta.", t.Ejecutar("type txtMtoPagar 100", "tap imgAceptar"));
+                Assert.DoesNotContain("!Ingrese el monto del depósito.", t.Ejecutar("type txtMtoPagar 100"));
+                Assert.Contains("!Ingrese el número de minuta.", t.Ejecutar("tap imgAceptar"));
                 Assert.Contains("!La fecha del documento no debe ser mayor a la fecha actual.",
                     t.Ejecutar("type txtMinuta MIN-8", "type txtFecha " + DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), "tap imgAceptar"));
                 Assert.Contains("!La tasa de cambio no puede ser cero.",

@@ -404,6 +404,7 @@ namespace Enterprise.Tests
                 Assert.Contains("!Favor ingresar clave de autorización.", t.Pantalla);
                 t.Ejecutar("type txtClave K999", "tap imgAceptar");
                 Assert.Contains("La aplicación de descuento ocasional ha sido habilitada.", t.Pantalla);
+                Assert.DoesNotContain("error:", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Equal("K999", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
             }
