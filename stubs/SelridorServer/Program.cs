@@ -1,6 +1,8 @@
 // Stand-in (working replacement) of the company's back-office service "SelridorService": the routes
 // the app's service client sends under /SelridorService.svc/ and the update files at the root,
 // answered from the data in Datos. Written from the client's calls and what their callers read.
+// Two routes under /backoffice/ do the back-office staff's part: approving an order that waits for
+// validation and authorising an occasional discount request.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,6 +47,8 @@ namespace SelridorServer
             app.MapGet("/version_droid.txt", () => Results.Text(datos.VersionDroid, "text/plain"));
             app.MapGet("/GarmeVan.apk", () => Results.File(Path.Combine(AppContext.BaseDirectory, "GarmeVan.apk"), "application/vnd.android.package-archive"));
             app.MapMethods("/SelridorService.svc/{**resto}", new[] { "GET", "POST" }, (Func<HttpContext, Task<IResult>>)srv.Atender);
+            app.MapPost("/backoffice/pedidos/{referencia}/aprobar", (int referencia) => srv.AprobarPedido(referencia));
+            app.MapPost("/backoffice/descuentos/{id}/autorizar", (long id) => srv.AutorizarDescuento(id));
             return app;
         }
 
@@ -89,6 +93,44 @@ namespace SelridorServer
                 res = new CallResult(false) { Ok = false, IsUnexpectedError = true, Message = ex.Message };
             }
             return Results.Text(JsonConvert.SerializeObject(res), "application/json; charset=utf-8", Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// Back office: approves the order with that reference (the app's number) while it waits for
+        /// validation, so that the app's next status refresh sees it approved. Answers the new state.
+        /// </summary>
+        private IResult AprobarPedido(int referencia)
+        {
+            lock (d)
+            {
+                var g = d.Pedidos.FirstOrDefault(x => x.Pedido.NumeroMovil == referencia);
+                if (g == null) return Rechazo("El pedido no existe en la oficina central.");
+                if (g.Pedido.CodEstado != "PORVALIDAR") return Rechazo("El pedido no está por validar: " + g.Pedido.DescEstado + ".");
+                CambiarEstado(g.Pedido, "APROBADO");
+                return Results.Text(g.Pedido.CodEstado);
+            }
+        }
+
+        /// <summary>
+        /// Back office: authorises the occasional discount request with that id (numbered from 1 in
+        /// each run) and answers the key it generates: the app gets it at its next authorisation
+        /// check, or takes it typed when offline.
+        /// </summary>
+        private IResult AutorizarDescuento(long id)
+        {
+            lock (d)
+            {
+                var sd = d.SolicitudesDescuento.FirstOrDefault(x => x.Id == id);
+                if (sd == null) return Rechazo("La solicitud no existe.");
+                sd.Estado = "AUTORIZADA";
+                sd.Clave ??= Random.Shared.Next(100000, 1000000).ToString();
+                return Results.Text(sd.Clave);
+            }
+        }
+
+        private static IResult Rechazo(string mensaje)
+        {
+            return Results.Text(mensaje, "text/plain; charset=utf-8", Encoding.UTF8, 400);
         }
 
         private object Ejecutar(string op, string[] s, string cuerpo)

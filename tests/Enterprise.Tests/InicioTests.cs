@@ -25,7 +25,6 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.Nuevo())
             {
-                t.Datos.VersionDroid = "1.0.0";
                 var pantalla = Reiniciar(t);
                 Assert.DoesNotContain("instalador", pantalla);
                 Assert.DoesNotContain("diálogo", pantalla);

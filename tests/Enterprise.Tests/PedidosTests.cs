@@ -154,8 +154,7 @@ namespace Enterprise.Tests
                 Assert.DoesNotContain("cmdanulapedido", t.Pantalla);
 
                 var g = t.Datos.Pedidos.Last().Pedido;
-                g.CodEstado = "APROBADO";
-                g.DescEstado = "Aprobado";
+                Assert.Equal("APROBADO", t.BackOffice("/backoffice/pedidos/" + g.NumeroMovil + "/aprobar"));
                 t.Ejecutar("menu refrescarPedidos");
                 Assert.Contains("1 pedidos han sido refrescados.", t.Pantalla);
                 t.Ejecutar("button positive", "tap listViewPedidos 0 cmdanulapedido");

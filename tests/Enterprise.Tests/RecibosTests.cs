@@ -373,13 +373,12 @@ namespace Enterprise.Tests
                 sd.Estado = "DENEGADA";
                 t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
                 Assert.Contains("La solicitud ha sido denegada.", t.Pantalla);
-                sd.Estado = "AUTORIZADA";
-                sd.Clave = "K123";
+                string clave = t.BackOffice("/backoffice/descuentos/" + sd.Id + "/autorizar");
                 t.Ejecutar("button positive", "menu mnu_recibo_aplic_desc_oca", "type txtPrcVendedor 50", "tap imgAceptar");
                 Assert.Contains("La aplicación de descuento ocasional ha sido autorizada.", t.Pantalla);
                 Assert.Contains("mnu_desaplic_desc_oca", t.Pantalla);
                 using (var db = t.Db())
-                    Assert.Equal("K123", db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
+                    Assert.Equal(clave, db.Table<SccReciboColector>().Single().ClaveAutorizaDescOca);
 
                 t.Ejecutar("button positive", "tap listViewFacturas 0 layItem", "type txtPrcDescOca 5", "tap imgAceptar");
                 Assert.Contains("que es de 3.00%", t.Pantalla);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -88,6 +89,20 @@ namespace Enterprise.Tests
         {
             Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
                 "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
+        }
+
+        /// <summary>
+        /// A back-office step on the server: a POST to one of its /backoffice/ routes; answers its text.
+        /// </summary>
+        public string BackOffice(string ruta)
+        {
+            using (var http = new HttpClient())
+            {
+                var r = http.PostAsync(Url + ruta, null).GetAwaiter().GetResult();
+                string texto = r.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                Assert.True(r.IsSuccessStatusCode, texto);
+                return texto;
+            }
         }
 
         public string Impreso
