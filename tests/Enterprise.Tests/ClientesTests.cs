@@ -62,8 +62,11 @@ namespace Enterprise.Tests
         {
             using (var t = EnClientes())
             {
+                using (var db = t.Db())
+                    db.Execute("update FacturaDTO set Saldo = ? where NoFactura = ?", 800, "90001");
                 t.Ejecutar("item VClientes_ListView 0", "tap txtSaldo");
                 Assert.Contains("== MainActivity: Facturas con saldo ==", t.Pantalla);
+                Assert.Contains("[TextView txtSaldo] 4,261.50", t.Pantalla);
                 Assert.Contains("[ListView lvListaFacturas] 2 filas", t.Pantalla);
                 Assert.Contains("[TextView tvNoFactura] 90002", t.Pantalla);
                 t.Ejecutar("back", "tap txtSaldoNotasCredito");

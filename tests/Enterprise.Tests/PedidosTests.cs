@@ -123,6 +123,7 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
+                t.ConfigurarImpresora();
                 NuevoPedido(t, 0, (0, 10));
                 Guardar(t);
                 t.Ejecutar("tap listViewPedidos 0 cmdenviar", "button positive");
@@ -132,7 +133,7 @@ namespace Enterprise.Tests
                 var g = t.Datos.Pedidos.Last();
                 Assert.Equal("FACTURADO", g.Pedido.CodEstado);
                 Assert.Equal(900, g.Pedido.Total);
-                t.Ejecutar("button negative");
+                Assert.Contains("El pedido ha sido enviado a la impresora.", t.Ejecutar("button positive"));
                 Assert.Contains("[TextView label_numcentralpedido] " + g.Pedido.NumeroCentral.ToString().PadLeft(6, '0'), t.Pantalla);
                 Assert.Contains("<icon_generado>", t.Pantalla);
                 Assert.DoesNotContain("cmdenviar", t.Pantalla);
@@ -189,11 +190,14 @@ namespace Enterprise.Tests
                 t.Ejecutar("button negative", "back", "tap listViewPedidos 0 cmdprint_comando", "button positive");
                 Assert.Contains("No se ha configurado ninguna impresora", t.Pantalla);
 
-                t.ConfigurarImpresora();
-                t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive");
+                t.ConfigurarImpresora(1);
+                t.Ejecutar("menu home", "menu nav_pedidos", "tap listViewPedidos 0 cmdprint_comando", "button positive", "screen");
                 Assert.Contains("El pedido ha sido enviado a la impresora.", t.Pantalla);
                 Assert.Contains("P001 ACETAMINOFEN", t.Impreso);
                 Assert.Contains("900.00", t.Impreso);
+                // Zebra: single bytes, in jobs of 10 lines (lines 10 and 11 meet between two).
+                Assert.DoesNotContain('\0', t.Impreso);
+                Assert.Contains("-\r\nProducto", t.Impreso);
             }
         }
 
@@ -302,6 +306,7 @@ namespace Enterprise.Tests
                 Assert.Contains("Las promociones han sido desaplicadas.", t.Pantalla);
                 Assert.Contains("DETALLES (1)", t.Pantalla);
                 Assert.Contains("[TextView txtTotal] 150.00", t.Pantalla);
+                Assert.Contains("[ListView listViewPromos] 0 filas", t.Ejecutar("button positive", "tap tabNotas"));
                 Assert.Single(Tabla<SfaPedidoDetalle>(t));
                 Assert.Empty(Tabla<SfaPedidoPromocion>(t));
             }
@@ -327,14 +332,19 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
+                // PR1 by amount with multiple application: 50 for each full 1,000.
+                var pr = t.Datos.Promociones[0];
+                (pr.TipoDescuento, pr.AplicacionMultiple, pr.Descuento) = ("M", true, 50);
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
                 NuevoPedido(t, 0, (0, 5));
                 Assert.Contains("No se encontraron promociones aplicables al pedido.", t.Ejecutar("menu action_aplicarPromocion"));
-                t.Ejecutar("button positive", "tap listViewDetalles 0 layitem", "type txtCantidad 12", "tap imgAceptar", "menu action_aplicarPromocion");
+                t.Ejecutar("button positive", "tap listViewDetalles 0 layitem", "type txtCantidad 24", "tap imgAceptar", "menu action_aplicarPromocion");
                 Assert.Contains("[TextView txtPromoSelec] PR1 - 5% en compras desde C$ 1,000", t.Pantalla);
                 t.Ejecutar("item listViewPromos 0", "menu menu_aplicar", "button positive", "tap tabNotas");
                 Assert.Contains("PROMOCIONES (1)", t.Pantalla);
                 Assert.Contains("[TextView label_pedido_promocion_codigo] PR1", t.Pantalla);
-                Assert.Equal(1, Tabla<SfaPedidoPromocion>(t).Single().objPromocionID);
+                var pp = Tabla<SfaPedidoPromocion>(t).Single();
+                Assert.Equal((1L, 100m), (pp.objPromocionID, pp.Descuento));
 
                 t.Ejecutar("tap listViewPromos 0 cmddelete_pedido_promocion", "button positive");
                 Assert.Contains("La promoción ha sido desaplicada.", t.Pantalla);
@@ -352,7 +362,9 @@ namespace Enterprise.Tests
         {
             using (var t = Telefono.EnInicio())
             {
-                NuevoPedido(t, 0, (2, 3));
+                NuevoPedido(t, 0);
+                t.Ejecutar("menu action_ignorarImpuesto", "type txtInput AUT-1", "tap imgAceptar", "menu action_ExonerarISV",
+                    "menu action_agregarProducto", "item listViewProductos 2", "type txtCantidad 3", "tap imgAceptar", "back");
                 Assert.Contains("[TextView txtImpuesto] 99.00", t.Pantalla);
                 t.Ejecutar("menu action_ignorarImpuesto", "type txtInput AUT-123", "tap imgAceptar");
                 Assert.Contains("[TextView txtImpuesto] 0.00", t.Pantalla);

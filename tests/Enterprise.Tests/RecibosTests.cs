@@ -303,13 +303,14 @@ namespace Enterprise.Tests
         {
             using (var t = Recibo())
             {
+                t.Ejecutar("tap tabNCs", "menu mnu_recibo_agregar", "item lvNotasCredito 0", "button positive", "back");
                 Factura(t, 0, "4896");
-                t.Ejecutar("tap tabNCs", "menu mnu_recibo_agregar", "item lvNotasCredito 0");
-                t.Ejecutar("button positive", "back");
+                using (var db = t.Db())
+                    Assert.Equal(db.Table<SccReciboColector>().Single().IdLocal, db.Table<SccReciboDetNC>().Single().ReciboIdLocal);
                 Assert.Contains("[TextView txtLabelNCs] NCS (1)", t.Pantalla);
                 Assert.Contains("[TextView tvMtoNC] 300.00", t.Pantalla);
                 Assert.Contains("[TextView tvMtoNeto] 4,596.00", t.Pantalla);
-                t.Ejecutar("tap listViewNCs 0 imgCmdBorrar", "button positive");
+                t.Ejecutar("tap tabNCs", "tap listViewNCs 0 imgCmdBorrar", "button positive");
                 Assert.Contains("[TextView tvMtoNeto] 4,896.00", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetNC>());
@@ -322,11 +323,16 @@ namespace Enterprise.Tests
             using (var t = Recibo())
             {
                 Factura(t, 0, "1000");
-                t.Ejecutar("tap tabPago", "menu mnu_recibo_agregar", "type txtMtoPagar 600", "tap imgAceptar");
+                var ayer = DateTime.Today.AddDays(-1);
+                t.Ejecutar("tap tabPago", "menu mnu_recibo_agregar", "type txtMtoPagar 600", "select spinFormaPago 3", "select spinEntidadBancaria 1",
+                    "type txtNumero 9", "tap txtFecha", "date " + ayer.ToString("yyyy-MM-dd"), "tap imgAceptar");
                 Assert.Contains("[TextView tvMtoTotal] 600.00", t.Pantalla);
                 t.Ejecutar("tap listViewPago 0 layItem");
                 Assert.Contains("Editar Pago", t.Pantalla);
-                t.Ejecutar("type txtMtoPagar 1000", "tap imgAceptar");
+                Assert.Contains("[EditText txtFecha] \"" + ayer.ToString("dd/MM/yyyy"), t.Pantalla);
+                Assert.Contains("[EditText txtMtoPagar] \"600.00", t.Pantalla);
+                // Back to córdobas: the balance left for this payment.
+                t.Ejecutar("select spinMoneda 1", "select spinMoneda 0", "tap imgAceptar");
                 Assert.Contains("[TextView tvMtoTotal] 1,000.00", t.Pantalla);
                 t.Ejecutar("tap listViewPago 0 imgCmdBorrar", "button positive");
                 Assert.Contains("[TextView tvMtoTotal] 0.00", t.Pantalla);
@@ -390,6 +396,10 @@ namespace Enterprise.Tests
                 Assert.Contains("El descuento ocasional ha sido desaplicado.", t.Pantalla);
                 Assert.Contains("[TextView tvPrcDescOca] 0.00 %", t.Pantalla);
                 Assert.Contains("mnu_recibo_aplic_desc_oca", t.Pantalla);
+
+                t.Ejecutar("button positive", "menu mnu_recibo_solic_desc_oca", "type txtInput otra");
+                t.Datos.Cuentas.ForEach(c => c.Activo = false);
+                Assert.Contains("Error al enviar solicitud.", t.Ejecutar("tap imgAceptar"));
             }
         }
 
@@ -421,7 +431,8 @@ namespace Enterprise.Tests
                 Assert.Contains("mnu_recibo_cobrar_imp", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Equal("DGI-77", db.Table<SccReciboColector>().Single().AutorizacionDGI);
-                t.Ejecutar("button positive", "menu mnu_recibo_cobrar_imp", "button positive");
+                Assert.Contains("¿Confirma que desea cobrar el impuesto?", t.Ejecutar("button positive", "menu mnu_recibo_cobrar_imp"));
+                t.Ejecutar("button positive");
                 Assert.Contains("[TextView tvMtoExento] 0.00", t.Pantalla);
                 Assert.Contains("mnu_recibo_exonerar", t.Pantalla);
             }
@@ -461,6 +472,7 @@ namespace Enterprise.Tests
                 Factura(t, 0, "3461.50");
                 t.Ejecutar("menu mnu_recibo_consultar_costeo");
                 Assert.Contains("90002", t.Pantalla);
+                Assert.Contains("[TextView txtDescTotalPromociones] 60.20", t.Pantalla);
             }
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using SQLite;
@@ -59,6 +60,8 @@ namespace Enterprise.Tests
             Servidor.StartAsync().GetAwaiter().GetResult();
             Datos = Servidor.Services.GetRequiredService<SelridorServer.Datos>();
             DorraNex.Globals.LimpiarCaches();
+            // The printer type is kept for the app's process, which this phone starts afresh.
+            typeof(BraviRia.Helpers.Printer).GetField("_isZebra", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Consola = new Android.Consola(typeof(BraviRia.Resource).Assembly, Dir);
             Pantalla = Consola.Iniciar();
         }
@@ -82,12 +85,12 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// Chooses the paired printer, type "Genérica", in Preferencias.
+        /// Chooses the paired printer, of type "Genérica" (2) or "Zebra" (1), in Preferencias.
         /// </summary>
-        public void ConfigurarImpresora()
+        public void ConfigurarImpresora(int tipo = 2)
         {
             Ejecutar("menu home", "menu nav_preferencias", "tap txtPrinter", "item listViewPrinters 0",
-                "select spinTipoImpresora 2", "tap cmdCfgGuardar", "button positive");
+                "select spinTipoImpresora " + tipo, "tap cmdCfgGuardar", "button positive");
         }
 
         public string Impreso

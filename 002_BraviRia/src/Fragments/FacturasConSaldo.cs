@@ -95,10 +95,8 @@ namespace BraviRia.Fragments
             TextView txtTotalFac = view.FindViewById<TextView>(Resource.Id.txtTotalFac);
 
             txtCliente.Text = cliente.NombreCliente;
-            // The label names and the summed fields do not line up: txtSaldo shows the invoiced
-            // total and txtTotalFac shows the balance total.
-            txtSaldo.Text = cliente.FacturasConSaldo.Sum(x => x.TotalFacturado).ToString("N2");
-            txtTotalFac.Text = cliente.FacturasConSaldo.Sum(x => x.Saldo).ToString("N2");
+            txtSaldo.Text = cliente.FacturasConSaldo.Sum(x => x.Saldo).ToString("N2");
+            txtTotalFac.Text = cliente.FacturasConSaldo.Sum(x => x.TotalFacturado).ToString("N2");
             // Computed as total invoiced minus balance. Example: invoiced 1,000.00 and balance
             // 300.00 gives 700.00. An empty invoice list shows 0.00 for all three.
             txtEnMora.Text = (cliente.FacturasConSaldo.Sum(x => x.TotalFacturado) -

@@ -554,7 +554,7 @@ namespace BraviRia.Fragments
                     ped.ImprimirPedido();
                 });
 
-                MainActivity.Main.Alert("Aviso", $"El recibo ha sido enviado a la impresora.");
+                MainActivity.Main.Alert("Aviso", $"El pedido ha sido enviado a la impresora.");
 
             }
             catch (BusinessException ea)

@@ -881,6 +881,8 @@ namespace BraviRia.Fragments
 
 			if (eliminarPromocionesAplicadas)
 			{
+				adapterPromos.SetLista(vm.PromocionesAplicadas);
+				txtLabelNotas.Text = "PROMOCIONES";
 				MainActivity.Main.Alert("Detalle Eliminado", "Las promociones han sido desaplicadas.");
 			}
 		}

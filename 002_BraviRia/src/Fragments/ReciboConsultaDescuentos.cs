@@ -100,12 +100,12 @@ namespace BraviRia.Fragments
 
             ReciboVM reciboActual = Globals.ReciboActual;
             txtDescTotal.Text = reciboActual.Recibo.TotalDesc.ToString("N2", CultureInfo.InvariantCulture);
-            var totalPromo = reciboActual.Facturas.Sum(x => x.Factura.MontoDescOcasional);
-            var totalDescPP = reciboActual.Facturas.Sum(x => x.Factura.MontoDescPromocion);
-            var totalDescEsp = reciboActual.Facturas.Sum(x => x.Factura.MontoDescEspecifico);
-            txtDescTotalOca.Text = totalDescPP.ToString("N2", CultureInfo.InvariantCulture);
-            txtDescTotalPP.Text = totalPromo.ToString("N2", CultureInfo.InvariantCulture);
-            txtDescTotalPromociones.Text = totalDescEsp.ToString("N2", CultureInfo.InvariantCulture);
+            var totalPromo = reciboActual.Facturas.Sum(x => x.Factura.MontoDescPromocion);
+            var totalDescPP = reciboActual.Facturas.Sum(x => x.Factura.MontoDescEspecifico);
+            var totalDescOca = reciboActual.Facturas.Sum(x => x.Factura.MontoDescOcasional);
+            txtDescTotalOca.Text = totalDescOca.ToString("N2", CultureInfo.InvariantCulture);
+            txtDescTotalPP.Text = totalDescPP.ToString("N2", CultureInfo.InvariantCulture);
+            txtDescTotalPromociones.Text = totalPromo.ToString("N2", CultureInfo.InvariantCulture);
 
             //Inicializar el detalle de facturas con descuento de Pago Puntual
             this._adapter = new ReciboConsultaDescuentoDetalleAdapter(inflater, this.outDescPP.DetalleFacturas);

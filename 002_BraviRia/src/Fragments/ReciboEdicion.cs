@@ -875,7 +875,7 @@ namespace BraviRia.Fragments
         private void AplicarImpuesto()
         {
             MainActivity.Main.Confirm("Confirmación",
-                "¿Confirma que desea desaplicar el descuento ocasional?",
+                "¿Confirma que desea cobrar el impuesto?",
                 AplicarImpuestoOK);
         }
         private async void AplicarImpuestoOK(object sender, DialogClickEventArgs e)
@@ -1016,7 +1016,7 @@ namespace BraviRia.Fragments
             frag.OnAceptar += new InputBoxMemo.OnAceptarDelegate(DialogSolicitarDescOca_OnAceptar);
             frag.Show(transaction, "solic_desc_oca_dialog");
         }
-        private void DialogSolicitarDescOca_OnAceptar(string valor)
+        private async void DialogSolicitarDescOca_OnAceptar(string valor)
         {
             FragmentTransaction ft = Activity.SupportFragmentManager.BeginTransaction();
             Fragment prev = Activity.SupportFragmentManager.FindFragmentByTag("solic_desc_oca_dialog");
@@ -1030,9 +1030,9 @@ namespace BraviRia.Fragments
             pd.Show();
             try
             {
-                // The request is sent synchronously while the wait dialog is shown. Failures are
-                // reported through the error alert.
-                vm.SolicitarDescuentoOcasional(valor);
+                // The request is awaited while the wait dialog is shown. Failures are reported
+                // through the error alert.
+                await vm.SolicitarDescuentoOcasional(valor);
                 MainActivity.Main.Alert("Aviso", "La solicitud ha sido enviada exitosamente.");
                 HabilitaMenus();
             }

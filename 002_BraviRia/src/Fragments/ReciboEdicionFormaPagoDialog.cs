@@ -94,10 +94,9 @@ namespace BraviRia.Fragments
         public ReciboEdicionFormaPagoDialog(ReciboFormaPagoVM reciboFP, Action<bool> fpEditada)
         {
             _reciboFP = reciboFP;
-            // When editing, this payment's own national amount is subtracted from the balance too.
-            // The edited payment is still counted in the recibo total, so this keeps the edited
-            // entry from being counted against itself.
-            _montoPorPagar = Globals.ReciboActual.Recibo.TotalRecibo - CobroBL.GetTotalPagoRecibo(Globals.ReciboActual) - reciboFP.FP.MontoNacional;
+            // When editing, this payment's own national amount is added back, because the paid
+            // total still counts it; this keeps the edited entry from being counted against itself.
+            _montoPorPagar = Globals.ReciboActual.Recibo.TotalRecibo - CobroBL.GetTotalPagoRecibo(Globals.ReciboActual) + reciboFP.FP.MontoNacional;
             _fpEditada = fpEditada;
             _nuevo = false;
         }
@@ -245,9 +244,10 @@ namespace BraviRia.Fragments
             txtMtoPagar.RequestFocus();
             ShowSoftKeyboard(txtMtoPagar, true);
 
-            // Until this point, spinner selections and text edits run while the view is being
-            // filled. SpinMoneda_ItemSelected and RecalcularMontoNacional ignore them, so the
-            // stored amounts and rate are not overwritten on open.
+            // Until this point, text edits run while the view is being filled, and
+            // RecalcularMontoNacional ignores them. The spinners report their first selection
+            // later; their handlers ignore a report of the stored value, so the stored amounts,
+            // rate and date are not overwritten on open.
             _cargando = false;
             return view;
         }
@@ -352,19 +352,16 @@ namespace BraviRia.Fragments
         /// </summary>
         private void SpinMoneda_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            if (_cargando)
-                return;
-
             string valor = (string)((Spinner)e.Parent).GetItemAtPosition(e.Position);
             var moneda = Globals.Monedas.ToList().Where(x => x.Value.Descripcion == valor).FirstOrDefault().Value;
+            if (_cargando || moneda.Codigo == _reciboFP.FP.CodMoneda)
+                return;
 
             _reciboFP.FP.CodMoneda = moneda.Codigo;
             _reciboFP.FP.DescMoneda = moneda.Descripcion;
             _reciboFP.FP.ObjMonedaID = moneda.Id;
 
-            // Unlike _montoPorPagar, this balance is read fresh and does not leave out the payment
-            // being edited.
-            decimal montoPagoRecibo = Globals.ReciboActual.Recibo.TotalRecibo - CobroBL.GetTotalPagoRecibo(Globals.ReciboActual);
+            decimal montoPagoRecibo = _montoPorPagar;
             decimal monto = montoPagoRecibo;
             decimal montoNac = montoPagoRecibo;
             decimal tasa = 1.0M;
@@ -539,6 +536,8 @@ namespace BraviRia.Fragments
         {
             string valor = (string)((Spinner)e.Parent).GetItemAtPosition(e.Position);
             var formasPago = Globals.FormasPago.ToList().Where(x => x.Value.Descripcion == valor).FirstOrDefault().Value;
+            if (formasPago.Codigo == _reciboFP.FP.CodFormaPago)
+                return;
 
             _reciboFP.FP.CodFormaPago = formasPago.Codigo;
             _reciboFP.FP.DescFormaPago = formasPago.Descripcion;
@@ -549,8 +548,6 @@ namespace BraviRia.Fragments
                 var posEntidad = entidades.ToList().IndexOf(Globals.EntidadesBancarias.Where(x => x.Value.Codigo == codEntidad).FirstOrDefault().Value.Descripcion);
                 spinEntidadBancaria.SetSelection(posEntidad);
 
-                // This overwrites any document date already set, including a stored one on the
-                // first selection when editing.
                 _reciboFP.FP.Fecha = DateTime.Now.Date.ToInt();
                 txtFecha.Text = DateTime.Now.Date.ToString("dd/MM/yyyy");
             }

@@ -136,14 +136,11 @@ namespace BraviRia.Helpers
         }
 
         /// <summary>
-        /// Copies the raw UTF-16 chars, two bytes each in memory order; on a little-endian device
-        /// "A" becomes 0x41, 0x00.
+        /// One byte a character, as the generic path sends; the text comes without accents.
         /// </summary>
         static byte[] GetBytes(string str)
         {
-            byte[] bytes = new byte[str.Length * sizeof(char)];
-            System.Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
-            return bytes;
+            return System.Text.Encoding.ASCII.GetBytes(str);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace BraviRia.Helpers
                 var lineasActuales = lines.Skip(iteracion).Take(cuenta);
                 while (lineasActuales.Count() > 0)
                 {
-                    string textoCompleto = string.Join("\r\n", lineasActuales);
+                    string textoCompleto = string.Join("\r\n", lineasActuales) + "\r\n";
                     // Accented characters are removed from each chunk before it is sent to a Zebra
                     // printer.
                     textoCompleto = Bluetooth.RemoveAccentedChars(textoCompleto);

@@ -466,8 +466,6 @@ namespace DorraNex.BL
             newprom.PedidoPromocion.CodigoPromocion = promo.Codigo;
             newprom.PedidoPromocion.NombrePromocion = promo.Descripcion;
             newprom.PedidoPromocion.Descuento = 0;
-            // The header row is inserted before the discount is computed, so a Descuento set
-            // further down is held only in memory until another write saves it.
             App.Db.Insert(newprom.PedidoPromocion);
             pedido.PromocionesAplicadas.Add(newprom);
 
@@ -614,6 +612,7 @@ namespace DorraNex.BL
                     }
                 }
             }
+            App.Db.Update(newprom.PedidoPromocion);
 
             if (promo.TipoPromo == "PROD-PROD"
                 || promo.TipoPromo == "PROD-DESC")
@@ -654,11 +653,10 @@ namespace DorraNex.BL
 
             if (promo.AplicacionMultiple)
             {
-                // The first clause compares TipoPromo with both "MONTO-DESC" and "M", so it can
-                // never be true; only MONTO-PROD takes the amount-based factor here, and a
-                // MONTO-DESC promo keeps the factor at 1.
+                // A MONTO-DESC promo by amount (TipoDescuento "M") and a MONTO-PROD promo take
+                // the amount-based factor.
                 if ((promo.TipoPromo == "MONTO-DESC"
-                     && promo.TipoPromo == "M") ||
+                     && promo.TipoDescuento == "M") ||
                     (promo.TipoPromo == "MONTO-PROD"))
                 {
                     // Integer division by MontoMinimo, e.g. subtotal 950 and minimum 300 gives

@@ -335,8 +335,6 @@ namespace DorraNex.ViewModel {
                 App.Db.BeginTransaction ();
                 this.Pedido.Exento = false;
                 this.Pedido.AutorizacionDGI = "";
-                if (Detalles == null || Detalles.Count == 0)
-                    return;
                 
                 // Taxability is read again from each product, because exemption set every line's
                 // percentage to zero and lost that information.

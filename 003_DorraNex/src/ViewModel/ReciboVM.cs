@@ -119,7 +119,6 @@ namespace DorraNex.ViewModel {
                 Numero = nc.NC.Numero,
                 ObjNotaCreditoID = nc.NC.Id,
                 ReferenciaNC = nc.NC.Referencia,
-                ReciboIdLocal = Recibo.IdLocal,
                 NumDevolucion=nc.NC.NumDevolucion,
                 Concepto=nc.NC.Concepto
             };
@@ -136,6 +135,7 @@ namespace DorraNex.ViewModel {
                 // first. The line row is tied to Recibo.IdLocal, and that value is 0 until the
                 // header has been inserted.
                 SalvarRecibo();
+                reciboNC.NC.ReciboIdLocal = Recibo.IdLocal;
                 App.Db.Insert(reciboNC.NC);
 
                 // Calcular imps y descs distribuyedos
@@ -701,7 +701,7 @@ namespace DorraNex.ViewModel {
         /**
          * Al solicitar descuento en un recibo
          */
-        public async void SolicitarDescuentoOcasional(string notas) {
+        public async Task SolicitarDescuentoOcasional(string notas) {
             await App.Srv.SolicitarDescuento(this.Cliente.Cliente.IdCliente, this.Cliente.Cliente.IdSucursal, this.Recibo.Referencia, notas);
         }
 
