@@ -170,6 +170,8 @@ namespace BraviRia.Activities
                 }
 
                 // Guarda la clave ingresada
+                if (set == null)
+                    set = new DorraNex.Database.Settings();
                 set.CustomDeviceId = clave_acceso;
                 // Guarda en el objeto.
                 SettingsBL.GuardarSettings(set);
