@@ -183,7 +183,7 @@ namespace BraviRia.Activities
 		/// Called by the login dialog; on success it closes the dialog, initialises the pending
 		/// fragment and shows it.
 		/// </summary>
-		private void DiagLogin_LoginDoneHandler(bool ok, string userName, string pwd)
+		private async void DiagLogin_LoginDoneHandler(bool ok, string userName, string pwd)
 		{
 			if (!ok)
 			{
@@ -206,9 +206,9 @@ namespace BraviRia.Activities
 			pd.Show();
 			try
 			{
-				// Inicializar is not awaited, so the wait dialog closes at once and the fragment
-				// is shown before initialisation finishes.
-				selridorFrag.Inicializar();
+				// Inicializar is awaited, so the wait dialog stays open and the fragment is shown
+				// after initialisation finishes.
+				await selridorFrag.Inicializar();
 			}
 			finally
 			{
