@@ -188,10 +188,13 @@ namespace BraviRia.Adapters
             {
 
                 Thread.Sleep(100);
-                // If the fragment is detached within those 100 ms, Activity becomes null here.
-                Activity.RunOnUiThread(() =>
+                // A fragment detached within those 100 ms has no Activity, and the keyboard is not shown.
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 { 
-                    InputMethodManager inputMethodManager = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
+                    InputMethodManager inputMethodManager = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
 
                     inputMethodManager.ShowSoftInput(input, ShowFlags.Implicit);
                 });
