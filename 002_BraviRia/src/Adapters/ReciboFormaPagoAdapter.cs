@@ -91,6 +91,7 @@ namespace BraviRia.Adapters
                     layComandoBorrar = view.FindViewById<LinearLayout>(Resource.Id.layComandoBorrar),
                     imgCmdBorrar = view.FindViewById<ImageView>(Resource.Id.imgCmdBorrar)
                 };
+                holder.TextoNumSerieLbl = holder.tvNumSerieLbl.Text;
 
                 // Attached once per inflated view; holder.Position is read at click time so
                 // recycled rows target their current item.
@@ -143,6 +144,7 @@ namespace BraviRia.Adapters
 
             // The serial-number pair starts hidden and is shown only for "EFEC" in a currency
             // other than "COR".
+            holder.tvNumSerieLbl.Text = holder.TextoNumSerieLbl;
             holder.tvNumSerieLbl.Visibility = ViewStates.Gone;
             holder.tvNumSerie.Visibility = ViewStates.Gone;
 
@@ -169,8 +171,8 @@ namespace BraviRia.Adapters
             }
 
             // Runs after the serial-number step and overrides it: for "CK" the same label and
-            // field are reused to show the payment date and are always visible. Because a recycled
-            // view keeps this label text, rows of other methods reached through reuse may still
+            // field are reused to show the payment date and are always visible. The label text is
+            // restored on every bind, so rows of other methods reached through reuse do not
             // carry it.
             if (item.FP.CodFormaPago == "CK")
             {
@@ -202,6 +204,7 @@ namespace BraviRia.Adapters
             public TextView tvMonto { get; set; }
             public TextView tvMontoNacional { get; set; }
             public TextView tvNumSerieLbl { get; set; }
+            public string TextoNumSerieLbl { get; set; }
             public TextView tvNumSerie { get; set; }
             public LinearLayout layDatosOtrosDoc { get; set; }            
             public LinearLayout layItem { get; set; }
