@@ -98,6 +98,9 @@ namespace BraviRia.Adapters
                     imgCmdPrint = view.FindViewById<ImageView>(Resource.Id.imgCmdPrint)
 
                 };
+                holder.colorReferencia = holder.tvReferencia.TextColors;
+                holder.colorNumero = holder.tvNumero.TextColors;
+                holder.colorFecha = holder.tvFecha.TextColors;
                 // Handlers are attached once per inflated view and use holder.Position at click
                 // time, so they stay right after recycling.
                 holder.layItem.Click += (s, e) =>
@@ -152,6 +155,10 @@ namespace BraviRia.Adapters
             holder.tvMtoNCs.Text = ((ReciboColectorDTO)item.Recibo).TotalNC.ToString("N2", CultureInfo.InvariantCulture);
             holder.tvTotal.Text = ((ReciboColectorDTO)item.Recibo).TotalRecibo.ToString("N2", CultureInfo.InvariantCulture);
 
+            holder.tvReferencia.SetTextColor(holder.colorReferencia);
+            holder.tvNumero.SetTextColor(holder.colorNumero);
+            holder.tvFecha.SetTextColor(holder.colorFecha);
+
             // Status codes outside these four leave the icon as it was, which on a recycled view
             // is the icon of the previous row.
             switch (((ReciboColectorDTO)item.Recibo).CodEstado)
@@ -164,8 +171,8 @@ namespace BraviRia.Adapters
                     break;
                 case "PAGADO_OFFLINE":
                     holder.imgEstado.SetImageResource(Resource.Drawable.ic_action_circle_accept_red);
-                    // Only this status sets the text colors, and no other branch resets them, so a
-                    // recycled view can keep red text from an earlier row.
+                    // Only this status sets the text colors; they are reset to the layout colors
+                    // before the switch on every bind.
                     holder.tvReferencia.SetTextColor(Android.Graphics.Color.Red);
                     holder.tvNumero.SetTextColor(Android.Graphics.Color.Red);
                     holder.tvFecha.SetTextColor(Android.Graphics.Color.Red);
@@ -215,6 +222,9 @@ namespace BraviRia.Adapters
             public TextView tvMtoNDs { get; set; }
             public TextView tvMtoNCs { get; set; }
             public TextView tvTotal { get; set; }
+            public Android.Content.Res.ColorStateList colorReferencia { get; set; }
+            public Android.Content.Res.ColorStateList colorNumero { get; set; }
+            public Android.Content.Res.ColorStateList colorFecha { get; set; }
 
             public ImageView imgEstado { get; set; }
 
