@@ -90,10 +90,15 @@ namespace BraviRia.Fragments
             // the UI thread, because the request is made while the view is still being created.
             ThreadPool.QueueUserWorkItem(s => {
                 Thread.Sleep(100);
-                // Activity can be null if the fragment has been detached within those 100 ms.
-                this.Activity.RunOnUiThread(() =>
+                // A fragment detached within those 100 ms has no Activity, and the keyboard is not shown.
+                var activity = this.Activity;
+                if (activity == null)
                 {
-                    InputMethodManager keyboard = (InputMethodManager)this.Activity.GetSystemService(Context.InputMethodService);
+                    return;
+                }
+                activity.RunOnUiThread(() =>
+                {
+                    InputMethodManager keyboard = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
                     keyboard.ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
