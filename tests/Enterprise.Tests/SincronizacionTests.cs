@@ -102,7 +102,22 @@ namespace Enterprise.Tests
                 Assert.Contains("[EditText txtCfgPrefijoIds] \"12\"", t.Pantalla);
                 Assert.Contains("[EditText txtCfgEmpresa] \"DP\"", t.Pantalla);
                 Assert.Contains("[EditText txtCfgUsuario] \"vend1\"", t.Pantalla);
-                Assert.DoesNotContain("cmdCfgGuardar", t.Pantalla);
+                Assert.Contains("[Button cmdCfgGuardar]", t.Pantalla);
+            }
+        }
+
+        [Fact]
+        public void Job116_Configuracion_SeGuardaConUnAdministrador()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                t.Ejecutar("menu home", "menu nav_configuracion", "type txtCfgUsuario vend2", "tap cmdCfgGuardar",
+                    "type txtUsuario vend1", "type txtPassword 1234", "tap cmdLogin");
+                Assert.Contains("El usuario debe ser administrador.", t.Pantalla);
+                t.Ejecutar("type txtUsuario admin", "type txtPassword admin", "tap cmdLogin");
+                Assert.Contains("La configuración ha sido guardada exitosamente.", t.Pantalla);
+                using (var db = t.Db())
+                    Assert.Equal("vend2", db.Table<Settings>().First().Usuario);
             }
         }
 

@@ -94,7 +94,7 @@ namespace BraviRia.Fragments
 
             cmdCfgGuardar = view.FindViewById<Button>(Resource.Id.cmdCfgGuardar);
             cmdCfgGuardar.Click += CmdCfgGuardar_Click;
-            cmdCfgGuardar.Visibility = ViewStates.Gone;
+            cmdCfgGuardar.Visibility = ViewStates.Visible;
 
             return view;
         }
