@@ -110,13 +110,14 @@ namespace BraviRia.Fragments
 
         private void MostrarTabCobros()
         {
+            if (currentTab == "COBRO") return;
+
             indicadorRecibos.Background = colorActivo;
             indicadorPagos.Background = null;
 
 
             // The active tab's colour is read before the labels change, and the two colours are
-            // swapped. If the receipts tab is already active, both labels end up with the same
-            // colour.
+            // swapped. Nothing changes if the receipts tab is already active.
             var currentColor = txtLabelRecibos.TextColors;
 
             txtLabelRecibos.SetTextColor(getCurrentColor());
@@ -132,6 +133,8 @@ namespace BraviRia.Fragments
 
         private void MostrarTabPagos()
         {
+            if (currentTab == "PAGOS") return;
+
             indicadorPagos.Background = colorActivo;
             indicadorRecibos.Background = null;
 
@@ -292,6 +295,7 @@ namespace BraviRia.Fragments
             layPanelPagos.LayoutParameters.Height = -1;
 
             layPanelPagos.Visibility = ViewStates.Gone;
+            currentTab = "COBRO";
 
             // The background the layout gives the receipts indicator becomes the marker for the
             // active tab.
