@@ -30,6 +30,10 @@ namespace BraviRia.Fragments
 		Dialog dialog;
 		Action<DateTime?, DateTime?, bool> _okAction;
 
+		public ConsultaCxcFiltroDocDialog() : this(null, null, false, null)
+		{
+		}
+
 		public ConsultaCxcFiltroDocDialog(DateTime? fechaIni, DateTime? fechaFin, bool conSaldoPendiente, Action<DateTime?, DateTime?, bool> okAction)
 		{
 			_fechaFin = fechaFin;
