@@ -107,10 +107,10 @@ namespace BraviRia.Fragments {
             TextView tvTotal = view.FindViewById<TextView>(Resource.Id.tvTotal);
 
             // Matches the customer by branch id against the local database; if no row matches, c
-            // is null and the next line throws.
+            // is null and the customer name is left empty.
             ClienteDTO c = App.Db.Table<ClienteDTO>().Where(x => x.IdSucursal == Globals.FacturaConsulta.Factura.SucursalId).FirstOrDefault();
 
-            tvCliente.Text = c.NombreCliente;
+            tvCliente.Text = c?.NombreCliente ?? string.Empty;
             tvFactura.Text = Globals.FacturaConsulta.Factura.NoFactura;
             tvFecha.Text = DateHelper.ToDate(Globals.FacturaConsulta.Factura.Fecha).ToString("dd/MM/yyyy");
             tvTotal.Text = Globals.FacturaConsulta.Factura.TotalFacturado.ToString("N2");
