@@ -51,6 +51,7 @@ namespace BraviRia.Fragments {
         /// view is built even then.
         /// </summary>
         public async Task<bool> Inicializar() {
+            _lista = new List<ConsultaVencidoVM>();
             try {
                 var vencidos = (await App.Srv.GetVencidosCliente(Globals.ClienteFichaActual.Cliente.IdSucursal));
 
@@ -63,7 +64,7 @@ namespace BraviRia.Fragments {
                     throw new BusinessException(vencidos.Message);
                 }
 
-                // If the call fails, _lista stays null, and OnCreateView and Imprimir both read
+                // If the call fails, _lista stays empty, since OnCreateView and Imprimir both read
                 // _lista.Count.
                 _lista = new List<ConsultaVencidoVM>();
                 List<string> productos = new List<string>();
