@@ -287,7 +287,7 @@ namespace BraviRia.Fragments
             if (pos != -1)
                 currentPosition = pos;
 
-            if (!adapter[pos].PuedeSerEnviado())
+            if (!adapter[currentPosition].PuedeSerEnviado())
                 return;
 
             // Only asks for confirmation. Login and the actual send happen in EnviarDepositoOK and
