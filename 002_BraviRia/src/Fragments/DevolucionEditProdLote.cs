@@ -565,13 +565,13 @@ namespace BraviRia.Fragments
             List<long> idsLotes = new List<long>();
             if (_detDev.Lotes != null && _detDev.Lotes.Count > 0)
             {
-                // Lots with a saved Id already in this return's detail are left out, so the same
+                // Catalogue lots already saved in this return's detail are left out, so the same
                 // lot is not offered twice.
                 List<DevolucionDetalleLoteVM> lotesDevPend = _detDev.Lotes.Where(x => x.Lote.Id > 0).ToList();
 
                 if (lotesDevPend.Count > 0)
                 {
-                    idsLotes.AddRange(lotesDevPend.Select(x => x.Lote.Id).ToList());
+                    idsLotes.AddRange(lotesDevPend.Select(x => x.Lote.ObjLoteID).ToList());
                 }
             }
 
