@@ -350,7 +350,7 @@ namespace BraviRia.Fragments
 
                         if (!AutenticacionBL.Usuario.PuedeEditarPrecioAbajo && precio < precioOriginal)
                         {
-                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString();
+                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString(CultureInfo.InvariantCulture);
 
                             txtPrecio.SetError("No tiene permiso para bajar el precio. El cambio ha sido revertido.", null);
                             return;
@@ -358,7 +358,7 @@ namespace BraviRia.Fragments
 
                         if (!AutenticacionBL.Usuario.PuedeEditarPrecioArriba && precio > precioOriginal)
                         {
-                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString();
+                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString(CultureInfo.InvariantCulture);
 
                             txtPrecio.SetError("No tiene permiso para subir el precio. El cambio ha sido revertido.", null);
                             return;
