@@ -61,7 +61,10 @@ namespace Enterprise.Tests
                 {
                     var p = db.Table<SfaPedido>().Single();
                     Assert.Equal(("RECHAZADO", 9042), (p.CodEstado, p.NumeroCentral));
+                    db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 4343, Total = 100 });
                 }
+                t.Ejecutar("tap imgRefreshPedidos");
+                Assert.Contains("Error al refrescar pedidos.\r\nEl pedido no existe en la oficina central.", t.Pantalla);
             }
         }
 

@@ -654,6 +654,10 @@ namespace BraviRia.Fragments
                 _pedidos = App.Db.Table<SfaPedido>().ToList();
                 RefrescarGrafico();
             }
+            catch (Exception ex)
+            {
+                MainActivity.Main.Alert("Error", $"Error al refrescar pedidos.\r\n{ex.Message}");
+            }
             finally
             {
                 // The dialog is hidden even when a refresh call throws. Without this it would
