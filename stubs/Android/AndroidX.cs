@@ -67,6 +67,9 @@ namespace AndroidX.Fragment.App
 
         public virtual void OnCreate(Bundle savedInstanceState) { }
 
+        // The stand-in keeps its process, so nothing saves or restores a fragment's state.
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }

@@ -38,6 +38,10 @@ namespace BraviRia.Fragments
         /// </summary>
         public Func<string, bool> Validador { get; set; }
 
+        public InputBoxDialog()
+        {
+        }
+
 
         /// <summary>
         /// Leaves _inputType at its default, so the EditText keeps the input type from the layout.
@@ -62,6 +66,13 @@ namespace BraviRia.Fragments
         {
             base.OnCreateView(inflater, container, savedInstanceState);
             var view = inflater.Inflate(Resource.Layout.dialog_input_box, container, false);
+            if (savedInstanceState != null)
+            {
+                _titulo = savedInstanceState.GetString("titulo");
+                _hint = savedInstanceState.GetString("hint");
+                Texto = savedInstanceState.GetString("texto");
+                _inputType = (InputTypes) savedInstanceState.GetInt("inputType");
+            }
             tiInput = view.FindViewById<TextInputLayout>(Resource.Id.tiIpBox);
             tiInput.Hint = _hint;
             txtTitulo = view.FindViewById<TextView>(Resource.Id.txtTituloInput);
@@ -133,6 +144,15 @@ namespace BraviRia.Fragments
             dialog = base.OnCreateDialog(savedInstanceState);
             dialog.Window.RequestFeature(WindowFeatures.NoTitle);
             return dialog;
+        }
+
+        public override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString("titulo", _titulo);
+            outState.PutString("hint", _hint);
+            outState.PutString("texto", Texto);
+            outState.PutInt("inputType", (int) _inputType);
         }
     }
 }
