@@ -45,6 +45,31 @@ namespace BraviRia.Fragments
             _read_only = read_only;
         }
 
+        public InputBoxMemo()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                _titulo = savedInstanceState.GetString("titulo");
+                _hint = savedInstanceState.GetString("hint");
+                Texto = savedInstanceState.GetString("texto");
+                _read_only = savedInstanceState.GetBoolean("read_only");
+            }
+        }
+
+        public override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString("titulo", _titulo);
+            outState.PutString("hint", _hint);
+            outState.PutString("texto", txtInput != null ? txtInput.Text : Texto);
+            outState.PutBoolean("read_only", _read_only);
+        }
+
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState)
