@@ -176,6 +176,14 @@ namespace Enterprise.Tests
                 NuevoPedido(t, 0, (0, 10));
                 Guardar(t);
                 Assert.Contains("No hay pedidos pendientes de refrescarse.", t.Ejecutar("menu refrescarPedidos"));
+                t.Ejecutar("button positive");
+                NuevoPedido(t, 0, (0, 10));
+                t.Ejecutar("menu action_condicionesPedido", "type txtPedidoCondicionado Entregar el lunes", "tap btnAceptar");
+                Enviar(t);
+                t.Ejecutar("button negative", "back");
+                t.Datos.Pedidos.Clear();
+                t.Ejecutar("menu refrescarPedidos");
+                Assert.Contains("-- diálogo: Error --\nEl pedido no existe en la oficina central.", t.Pantalla);
             }
         }
 

@@ -184,11 +184,16 @@ namespace BraviRia.Fragments
             try
             {
                 // Orders are refreshed one at a time, in list order. A thrown exception stops the
-                // loop, and because there is no catch it skips the list reload and the alert.
+                // loop, shows its message and skips the list reload and the alert.
                 foreach (var pedido in pedidosRefrescables)
                 {
                     await vm.RefrescarPedido(pedido);
                 }
+            }
+            catch (Exception ea)
+            {
+                MainActivity.Main.Alert("Error", ea.Message);
+                return;
             }
             finally
             {
