@@ -125,7 +125,7 @@ namespace BraviRia.Fragments
 
             try
             {
-                decimal.TryParse(txtPrcVendedor.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out prc);
+                prc = decimal.Parse(txtPrcVendedor.Text, NumberStyles.Currency, CultureInfo.InvariantCulture);
             }
             catch
             {
