@@ -243,8 +243,9 @@ namespace Enterprise.Tests
             using (var t = Recibo())
             {
                 Factura(t, 0, "4896");
-                t.Ejecutar("tap listViewFacturas 0 layItem");
+                t.Ejecutar("tap listViewFacturas 0 layItem", "type txtInteres 25", "back", "tap listViewFacturas 0 layItem");
                 Assert.Contains("[TextView tvTitulo] Editar Factura", t.Pantalla);
+                Assert.Contains("[EditText txtMtoPagar] \"4,896.00\"", t.Pantalla);
                 t.Ejecutar("type txtRetencionDGI 5000", "tap imgAceptar");
                 Assert.Contains("!El monto retenido no puede ser mayor al monto a pagar.", t.Pantalla);
                 t.Ejecutar("type txtRetencionDGI 100", "type txtOtro 50", "tap imgAceptar");

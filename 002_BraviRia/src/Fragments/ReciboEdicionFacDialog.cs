@@ -227,7 +227,7 @@ namespace BraviRia.Fragments
             {
                 try
                 {
-                    decimal.TryParse(txtInteres.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoInteres);
+                    if (!decimal.TryParse(txtInteres.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoInteres)) throw new FormatException();
                 }
                 catch
                 {
@@ -245,12 +245,11 @@ namespace BraviRia.Fragments
                 return;
             }
 
-            // These write to the line's model on every edit, not on accept.
-            _reciboFac.Factura.SaldoTotal = _reciboFac.Factura.Saldofactura + mtoInteres;
-            _saldoTotal = _reciboFac.Factura.Monto = _reciboFac.Factura.SaldoTotal;
+            // These update only the dialog; the line's model is written on accept.
+            _saldoTotal = _reciboFac.Factura.Saldofactura + mtoInteres;
 
-            txtSaldoTotal.Text = _reciboFac.Factura.SaldoTotal.ToString("N2", CultureInfo.InvariantCulture);
-            txtMtoPagar.Text = _reciboFac.Factura.Monto.ToString("N2", CultureInfo.InvariantCulture);
+            txtSaldoTotal.Text = _saldoTotal.ToString("N2", CultureInfo.InvariantCulture);
+            txtMtoPagar.Text = _saldoTotal.ToString("N2", CultureInfo.InvariantCulture);
         }
 
         private void ShowSoftKeyboard(Android.Views.View input, bool selectText)
@@ -352,7 +351,7 @@ namespace BraviRia.Fragments
                 {
                     try
                     { 
-                        decimal.TryParse(txtRetencionDGI.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoRetencionDGI);
+                        if (!decimal.TryParse(txtRetencionDGI.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoRetencionDGI)) throw new FormatException();
                     }
                     catch
                     {
@@ -371,7 +370,7 @@ namespace BraviRia.Fragments
                 {
                     try
                     {
-                        decimal.TryParse(txtRetencionIMI.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoRetencionIMI);
+                        if (!decimal.TryParse(txtRetencionIMI.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoRetencionIMI)) throw new FormatException();
                     }
                     catch
                     {
@@ -404,7 +403,7 @@ namespace BraviRia.Fragments
                 {
                     try
                     {
-                        prcDescOca = decimal.Parse(txtPrcDescOca.Text);
+                        prcDescOca = decimal.Parse(txtPrcDescOca.Text, NumberStyles.Number, CultureInfo.InvariantCulture);
                     }
                     catch
                     {
@@ -446,7 +445,7 @@ namespace BraviRia.Fragments
                 {
                     try
                     {
-                        decimal.TryParse(txtOtro.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoOtro);
+                        if (!decimal.TryParse(txtOtro.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoOtro)) throw new FormatException();
                     }
                     catch
                     {
@@ -477,7 +476,7 @@ namespace BraviRia.Fragments
                 {
                     try
                     {
-                        decimal.TryParse(txtInteres.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoInteres);
+                        if (!decimal.TryParse(txtInteres.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out mtoInteres)) throw new FormatException();
                     }
                     catch
                     {
