@@ -62,13 +62,13 @@ namespace BraviRia.Fragments
             if (SelectDoneHandler != null)
             {
                 SelectDoneHandler(item);
-                dialog.Hide();
+                Dismiss();
             }
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
-            // The dialog is kept so the item click handler can hide it.
+            // The dialog is kept after creation; the item click handler dismisses the fragment.
             dialog = base.OnCreateDialog(savedInstanceState);
             dialog.SetTitle("Seleccionar Impresora");
             return dialog;
