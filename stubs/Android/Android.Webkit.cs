@@ -11,7 +11,13 @@ namespace Android.Webkit
 
         public WebView(Context context) : base(context) { }
 
+        // Without base64 the data is a data: URL, as on Android: a '#' starts its fragment and '%' escapes are decoded.
         public void LoadData(string data, string mimeType, string encoding)
+        {
+            _html = System.Uri.UnescapeDataString(data.Split('#')[0]);
+        }
+
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
             _html = data;
         }

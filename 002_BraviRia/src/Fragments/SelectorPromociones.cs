@@ -149,7 +149,7 @@ namespace BraviRia.Fragments
             // non-ASCII character passes through unchanged.
             var htmlData1 = promoActual.DescripcionPromocion.Replace("á", "&#225;").Replace("é", "&#233;").Replace("í", "&#237;").Replace("ó", "&#243;").Replace("ú", "&#250;");
             var codHtml = $"<html><body>{htmlData1}</body></html>";
-            webViewDescripPromo.LoadData(codHtml, "text/html", "UTF-8");
+            webViewDescripPromo.LoadDataWithBaseURL(null, codHtml, "text/html", "UTF-8", null);
             webViewDescripPromo.Reload();
         }
     }
