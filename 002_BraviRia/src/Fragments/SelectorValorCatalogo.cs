@@ -168,9 +168,8 @@ namespace BraviRia.Fragments
                                          _onValorSeleccionado(valorSeleccionado);
                                      }
 
-                                     // The dialog is hidden, not dismissed, so the fragment stays
-                                     // attached after the callback runs.
-                                     dialog.Hide();
+                                     // The fragment is dismissed once the callback has run.
+                                     Dismiss();
                                  };
  
             return v;      
