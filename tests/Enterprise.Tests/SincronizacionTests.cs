@@ -80,7 +80,7 @@ namespace Enterprise.Tests
 
                 t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
                 Assert.Contains("[TextView txtSyncError] Error en el paso 'Catálogos básicos': Catálogo desconocido: TipoPrecio", t.Pantalla);
-                Assert.DoesNotContain("cmdVolver", t.Pantalla);
+                Assert.Contains("[Button cmdVolver] Volver", t.Pantalla);
                 Assert.DoesNotContain("Datos transferidos", t.Pantalla);
                 using (var db = t.Db())
                 {

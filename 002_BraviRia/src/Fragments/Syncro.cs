@@ -272,11 +272,16 @@ namespace BraviRia.Fragments
                 txtSyncDescPaso.Visibility = ViewStates.Gone;                
                 pbSync.Visibility = ViewStates.Gone;
 
-                // On a false result the header stays hidden and no back button appears. The only
+                // On a false result the header and the back button are shown again. The only
                 // feedback is what the step handlers wrote.
                 if (ret)
                 {
                     txtSyncLog.Text += String.Format("\nProceso ejecutado en {0:N0} segundos.", (tEnd - tStart).TotalSeconds);
+                    cmdVolver.Visibility = ViewStates.Visible;
+                }
+                else
+                {
+                    laySyncHeader.Visibility = ViewStates.Visible;
                     cmdVolver.Visibility = ViewStates.Visible;
                 }
             }
