@@ -38,6 +38,10 @@ namespace Enterprise.Tests
                 Assert.Contains("instalador: ¿Desea instalar esta aplicación? file://" + Path.Combine(t.Dir, "garmevan.apk"), pantalla);
                 Assert.True(File.Exists(Path.Combine(t.Dir, "garmevan.apk")));
                 Assert.Contains("user_login", pantalla);
+
+                File.Delete(Path.Combine(t.Dir, "garmevan.apk"));
+                t.Datos.VersionDroid = "1.1";
+                Assert.Contains("instalador: ¿Desea instalar esta aplicación?", Reiniciar(t));
             }
         }
 

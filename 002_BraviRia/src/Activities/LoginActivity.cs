@@ -287,10 +287,10 @@ namespace BraviRia.Activities
                 var versionDisponible = await GarmeVan.Helpers.App.ObtenerVersionDisponible();
 
                 //Obtener la version Instalada encontrada al iniciar la aplicación
-                var versionInstalada = GarmeVan.Helpers.App.VersionInstalada;
+                var versionInstalada = GarmeVan.Helpers.App.AppVersion;
 
                 // Si la version disponible es mayor a la version instalada, descargar archivo
-                if (versionDisponible > versionInstalada)
+                if (GarmeVan.Helpers.App.CompararVersiones(versionDisponible, versionInstalada) > 0)
                 {
                     GarmeVan.Helpers.App.DescargarActualizacion(this);
                 }

@@ -37,12 +37,12 @@ namespace GarmeVan.Helpers
             }
         }
 
-        public async static Task<int> ObtenerVersionDisponible()
+        public async static Task<string> ObtenerVersionDisponible()
         {
             string versionUrl = string.Format("{0}/{1}", SelridorService.SERVICE_URL, "version_droid.txt");
             var wc = new System.Net.WebClient();
             string versionActualizacion = await wc.DownloadStringTaskAsync(versionUrl);
-            return int.Parse(versionActualizacion.Replace(".", ""));
+            return versionActualizacion;
         }
 
         public static bool PuedeActualizar()
@@ -56,8 +56,7 @@ namespace GarmeVan.Helpers
 
             try
             {
-                int versionCodeDisponible = await ObtenerVersionDisponible();
-                if (versionCodeDisponible > VersionInstalada)
+                if (CompararVersiones(await ObtenerVersionDisponible(), AppVersion) > 0)
                 {
                     if (!PuedeActualizar())
                     {
@@ -71,10 +70,22 @@ namespace GarmeVan.Helpers
                 }
                 AlertDialogHelper.MostrarMensajeAlerta(contexto, "Actualización", "Ya tiene instalada la última versión disponible: " + VersionInstalada);
             }
-            catch (Java.Lang.Exception ex)
+            catch (System.Exception ex)
             {
                 AlertDialogHelper.MostrarMensajeAlerta(contexto, "Actualización", "No se ha podido obtener la información del servidor: " + ex.Message);
             }
+        }
+
+        public static int CompararVersiones(string a, string b)
+        {
+            string[] pa = a.Trim().Split('.'), pb = b.Trim().Split('.');
+            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+            {
+                int va = i < pa.Length ? int.Parse(pa[i]) : 0;
+                int vb = i < pb.Length ? int.Parse(pb[i]) : 0;
+                if (va != vb) return va.CompareTo(vb);
+            }
+            return 0;
         }
 
         private class DescargaActualizacionTask : AsyncTask
