@@ -32,6 +32,11 @@ namespace Java.IO
         }
     }
 
+    public class IOException : Java.Lang.Exception
+    {
+        public IOException(string message, System.Exception inner = null) : base(message, inner) { }
+    }
+
     public class InputStream : Java.Lang.Object
     {
         readonly Stream _flujo;

@@ -60,7 +60,7 @@ namespace Java.Net
             }
             catch (System.Exception ex) when (ex is HttpRequestException || ex is System.Threading.Tasks.TaskCanceledException)
             {
-                throw new Java.Lang.Exception(ex.Message, ex);
+                throw new Java.IO.IOException(ex.Message, ex);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Java.Net
         }
     }
 
-    public class UnknownHostException : Java.Lang.Exception
+    public class UnknownHostException : Java.IO.IOException
     {
         public UnknownHostException(string message) : base(message) { }
     }

@@ -142,6 +142,10 @@ namespace BraviRia.Helpers
                 {
                     esAlcanzable = false;
                 }
+                catch (Java.IO.IOException)
+                {
+                    esAlcanzable = false;
+                }
                 catch (System.IO.IOException)
                 {
                     esAlcanzable = false;
