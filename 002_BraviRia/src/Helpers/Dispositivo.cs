@@ -21,7 +21,7 @@ namespace BraviRia.Helpers
             // device id is empty.
             TelephonyManager telephonyManager = (TelephonyManager)contexto.GetSystemService(Context.TelephonyService);
             String deviceid = telephonyManager.DeviceId;
-            deviceid = "355143040253469";
+            deviceid = deviceid ?? "";
 
             String IMEI = "";
             if (deviceid.Length > 0)
