@@ -91,16 +91,19 @@ namespace BraviRia.Helpers
             string linea2 = "";
             string linea3 = "";
             // A client name over 40 characters is split at the last space within the first 40,
-            // giving up to three lines. Anything past the third line stays on it.
+            // or at 40 when there is none, giving up to three lines. Anything past the third line
+            // stays on it.
             if (rcliente.Length > 40)
             {
                 var cuenta = rcliente.Substring(0, 40).LastIndexOf(' ');
+                if (cuenta < 0) cuenta = 40;
                 linea1 = rcliente.Substring(0, cuenta);
                 linea2 = rcliente.Substring(cuenta, rcliente.Length - cuenta);
                 rcliente = linea2;
                 if (linea2.Length > 40)
                 {
                     cuenta = rcliente.Substring(0, 40).LastIndexOf(' ');
+                    if (cuenta < 0) cuenta = 40;
                     linea2 = rcliente.Substring(0, cuenta);
                     linea3 = rcliente.Substring(cuenta, rcliente.Length - cuenta);
                 }
