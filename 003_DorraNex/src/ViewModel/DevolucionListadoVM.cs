@@ -18,6 +18,7 @@ namespace DorraNex.ViewModel
         List<DevolucionVM> _listaOriginal;
 
         List<DevolucionVM> _lista;
+        readonly object _bloqueoListas = new object();
         string cuentaRegistros;
         string textoBusqueda;
         #endregion
@@ -81,21 +82,24 @@ namespace DorraNex.ViewModel
         {
             if (_listaOriginal == null) return;
 
-            // Unlike the deposit list, this copy is a plain List, so removals raise no collection
-            // change.
-            List<DevolucionVM> listaFiltrada = new List<DevolucionVM>(_listaOriginal);
-            if (!string.IsNullOrEmpty(TextoBusqueda))
+            lock (_bloqueoListas)
             {
-                var txt = TextoBusqueda.ToUpper();
-                // Reference is stringified, so a search "12" matches references 12, 120 and 312.
-                listaFiltrada = new List<DevolucionVM>(from x in _listaOriginal
-                                                       where (x.Devolucion.NombreCliente.ToUpper().Contains(txt) || x.Devolucion.Referencia.ToString().Contains(txt))
-                                                       select x);
+                // Unlike the deposit list, this copy is a plain List, so removals raise no collection
+                // change.
+                List<DevolucionVM> listaFiltrada = new List<DevolucionVM>(_listaOriginal);
+                if (!string.IsNullOrEmpty(TextoBusqueda))
+                {
+                    var txt = TextoBusqueda.ToUpper();
+                    // Reference is stringified, so a search "12" matches references 12, 120 and 312.
+                    listaFiltrada = new List<DevolucionVM>(from x in _listaOriginal
+                                                           where (x.Devolucion.NombreCliente.ToUpper().Contains(txt) || x.Devolucion.Referencia.ToString().Contains(txt))
+                                                           select x);
+                }
+                Lista = new List<DevolucionVM>((from x in listaFiltrada
+                                                orderby x.Devolucion.IdLocal descending
+                                                select x).ToList());
+                CuentaRegistros = Lista.Count.ToString("N0");
             }
-            Lista = new List<DevolucionVM>((from x in listaFiltrada
-                                            orderby x.Devolucion.IdLocal descending
-                                            select x).ToList());
-            CuentaRegistros = Lista.Count.ToString("N0");
 
         }
 
@@ -131,8 +135,11 @@ namespace DorraNex.ViewModel
 
             // Removed from both lists only after the commit, keeping memory in step with the
             // database.
-            _listaOriginal.Remove(obj);
-            _lista.Remove(obj);
+            lock (_bloqueoListas)
+            {
+                _listaOriginal.Remove(obj);
+                _lista.Remove(obj);
+            }
         }
 
         public async Task<int> EliminarEnviadas()
