@@ -502,9 +502,12 @@ namespace BraviRia.Fragments
             ThreadPool.QueueUserWorkItem(s =>
             {
                 System.Threading.Thread.Sleep(100);
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    ((InputMethodManager)Activity.GetSystemService(Android.Content.Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
+                    ((InputMethodManager)activity.GetSystemService(Android.Content.Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
         }

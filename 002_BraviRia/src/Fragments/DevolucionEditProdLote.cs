@@ -657,9 +657,12 @@ namespace BraviRia.Fragments
             ThreadPool.QueueUserWorkItem(o =>
             {
                 Thread.Sleep(100);
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    var imm = (InputMethodManager)Activity.GetSystemService(Android.Content.Context.InputMethodService);
+                    var imm = (InputMethodManager)activity.GetSystemService(Android.Content.Context.InputMethodService);
                     imm.ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });

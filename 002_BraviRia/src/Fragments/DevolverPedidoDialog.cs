@@ -150,9 +150,12 @@ namespace BraviRia.Fragments
             System.Threading.ThreadPool.QueueUserWorkItem(s =>
             {
                 System.Threading.Thread.Sleep(100);
-                this.Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    ((InputMethodManager)this.Activity.GetSystemService(Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
+                    ((InputMethodManager)activity.GetSystemService(Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
         }

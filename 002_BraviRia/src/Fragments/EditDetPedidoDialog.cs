@@ -156,9 +156,12 @@ namespace BraviRia.Fragments
             // thread to call the input manager.
             ThreadPool.QueueUserWorkItem(new WaitCallback(delegate {
                 Thread.Sleep(100);
-                Activity.RunOnUiThread(delegate
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(delegate
                 {
-                    InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
+                    InputMethodManager imm = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
                     imm.ShowSoftInput(input, ShowFlags.Implicit);
                 });
             }));

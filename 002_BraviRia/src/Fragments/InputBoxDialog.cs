@@ -98,9 +98,12 @@ namespace BraviRia.Fragments
             ThreadPool.QueueUserWorkItem(s =>
             {
                 Thread.Sleep(100);
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    ((InputMethodManager) Activity.GetSystemService(Android.Content.Context.InputMethodService))
+                    ((InputMethodManager) activity.GetSystemService(Android.Content.Context.InputMethodService))
                         .ShowSoftInput(input, ShowFlags.Forced);
                 });
             });

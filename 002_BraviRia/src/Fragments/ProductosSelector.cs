@@ -159,8 +159,11 @@ namespace BraviRia.Fragments
             }
             System.Threading.ThreadPool.QueueUserWorkItem(s => {
                 System.Threading.Thread.Sleep(100);
-                this.Activity.RunOnUiThread(() => {
-                    (Activity.GetSystemService(Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager)
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() => {
+                    (activity.GetSystemService(Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager)
                     .ShowSoftInput(input, Android.Views.InputMethods.ShowFlags.Implicit);
                 });
             });

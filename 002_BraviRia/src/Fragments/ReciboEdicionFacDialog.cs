@@ -263,9 +263,12 @@ namespace BraviRia.Fragments
             {
                 System.Threading.Thread.Sleep(100);
 
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    (Activity.GetSystemService(Context.InputMethodService) as InputMethodManager).ShowSoftInput(input, ShowFlags.Implicit);
+                    (activity.GetSystemService(Context.InputMethodService) as InputMethodManager).ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
         }

@@ -581,9 +581,12 @@ namespace BraviRia.Fragments
             ThreadPool.QueueUserWorkItem(o =>
             {
                 Thread.Sleep(100);
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    ((InputMethodManager)Activity.GetSystemService(Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
+                    ((InputMethodManager)activity.GetSystemService(Context.InputMethodService)).ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
         }
