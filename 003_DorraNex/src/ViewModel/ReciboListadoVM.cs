@@ -16,6 +16,7 @@ namespace DorraNex.ViewModel
     {
         List<ReciboVM> _listaOriginal;
         List<ReciboVM> _lista;
+        readonly object _bloqueoListas = new object();
 
         string cuentaRegistros;
         string textoBusqueda;
@@ -85,22 +86,25 @@ namespace DorraNex.ViewModel
                 return;
             }
 
-            // With no search text every receipt is shown; search matches client name
-            // case-insensitively or receipt number as text.
-            List<ReciboVM> dat = new List<ReciboVM>(_listaOriginal);
-
-            if (!string.IsNullOrEmpty(TextoBusqueda))
+            lock (_bloqueoListas)
             {
-                var txt = TextoBusqueda.ToUpper();
-                dat = new List<ReciboVM>(
-                        _listaOriginal.Where(x => x.Recibo.NombreCliente.ToUpper().Contains(txt) ||
-                            x.Recibo.Numero.ToString().Contains(txt)).ToList()
-                        );
-            }
+                // With no search text every receipt is shown; search matches client name
+                // case-insensitively or receipt number as text.
+                List<ReciboVM> dat = new List<ReciboVM>(_listaOriginal);
 
-            //ordenar
-            this.Lista = new List<ReciboVM>(dat.OrderByDescending(x => x.Recibo.IdLocal).ToList<ReciboVM>());
-            this.CuentaRegistros = this.Lista.Count.ToString("N0");
+                if (!string.IsNullOrEmpty(TextoBusqueda))
+                {
+                    var txt = TextoBusqueda.ToUpper();
+                    dat = new List<ReciboVM>(
+                            _listaOriginal.Where(x => x.Recibo.NombreCliente.ToUpper().Contains(txt) ||
+                                x.Recibo.Numero.ToString().Contains(txt)).ToList()
+                            );
+                }
+
+                //ordenar
+                this.Lista = new List<ReciboVM>(dat.OrderByDescending(x => x.Recibo.IdLocal).ToList<ReciboVM>());
+                this.CuentaRegistros = this.Lista.Count.ToString("N0");
+            }
         }
 
         /// <summary>
@@ -150,8 +154,11 @@ namespace DorraNex.ViewModel
             }
 
             // Lists are only updated after a successful commit.
-            this._listaOriginal.Remove(obj);
-            this._lista.Remove(obj);
+            lock (_bloqueoListas)
+            {
+                this._listaOriginal.Remove(obj);
+                this._lista.Remove(obj);
+            }
         }
 
 
