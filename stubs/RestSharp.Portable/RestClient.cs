@@ -1,5 +1,5 @@
 // Stands in for RestSharp.Portable.HttpClient (the REST client package), which is not served: RestClient(Uri),
-// Timeout and Execute<T> as the service pieces SelridorService.2-.7 call them, over HttpClient and Newtonsoft.Json.
+// Timeout and Execute<T> as the service's partial files SelridorService.*.cs call them, over HttpClient and Newtonsoft.Json.
 // The request goes to baseUri + "/" + resource; a body is sent as JSON; a non-2xx status throws HttpRequestException.
 using System;
 using System.Net.Http;

@@ -1,5 +1,5 @@
 // Stands in for RestSharp.Portable (the REST client package), which is not served: the request side
-// of what the service pieces SelridorService.2-.7 call (RestRequest(resource[, Method]), AddBody, Method).
+// of what the service's partial files SelridorService.*.cs call (RestRequest(resource[, Method]), AddBody, Method).
 namespace RestSharp.Portable
 {
     public enum Method
