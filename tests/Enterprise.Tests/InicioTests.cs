@@ -38,6 +38,10 @@ namespace Enterprise.Tests
                 Assert.Contains("instalador: ¿Desea instalar esta aplicación? file://" + Path.Combine(t.Dir, "garmevan.apk"), pantalla);
                 Assert.True(File.Exists(Path.Combine(t.Dir, "garmevan.apk")));
                 Assert.Contains("user_login", pantalla);
+
+                File.Delete(Path.Combine(t.Dir, "garmevan.apk"));
+                t.Datos.VersionDroid = "1.1";
+                Assert.Contains("instalador: ¿Desea instalar esta aplicación?", Reiniciar(t));
             }
         }
 
@@ -61,7 +65,10 @@ namespace Enterprise.Tests
                 {
                     var p = db.Table<SfaPedido>().Single();
                     Assert.Equal(("RECHAZADO", 9042), (p.CodEstado, p.NumeroCentral));
+                    db.Insert(new SfaPedido { CodEstado = "APROBADO", Fecha = DateTime.Today.ToInt(), NumeroMovil = 4343, Total = 100 });
                 }
+                t.Ejecutar("tap imgRefreshPedidos");
+                Assert.Contains("Error al refrescar pedidos.\r\nEl pedido no existe en la oficina central.", t.Pantalla);
             }
         }
 

@@ -156,9 +156,12 @@ namespace BraviRia.Fragments
             // thread to call the input manager.
             ThreadPool.QueueUserWorkItem(new WaitCallback(delegate {
                 Thread.Sleep(100);
-                Activity.RunOnUiThread(delegate
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(delegate
                 {
-                    InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
+                    InputMethodManager imm = (InputMethodManager)activity.GetSystemService(Context.InputMethodService);
                     imm.ShowSoftInput(input, ShowFlags.Implicit);
                 });
             }));
@@ -350,7 +353,7 @@ namespace BraviRia.Fragments
 
                         if (!AutenticacionBL.Usuario.PuedeEditarPrecioAbajo && precio < precioOriginal)
                         {
-                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString();
+                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString(CultureInfo.InvariantCulture);
 
                             txtPrecio.SetError("No tiene permiso para bajar el precio. El cambio ha sido revertido.", null);
                             return;
@@ -358,7 +361,7 @@ namespace BraviRia.Fragments
 
                         if (!AutenticacionBL.Usuario.PuedeEditarPrecioArriba && precio > precioOriginal)
                         {
-                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString();
+                            txtPrecio.Text = _detalle.Detalle.MontoPrecioEditado.ToString(CultureInfo.InvariantCulture);
 
                             txtPrecio.SetError("No tiene permiso para subir el precio. El cambio ha sido revertido.", null);
                             return;

@@ -105,9 +105,12 @@ namespace BraviRia.Fragments
             {
                 System.Threading.Thread.Sleep(100);
 
-                Activity.RunOnUiThread(() =>
+                var activity = Activity;
+                if (activity == null)
+                    return;
+                activity.RunOnUiThread(() =>
                 {
-                    (Activity.GetSystemService(Context.InputMethodService) as InputMethodManager).ShowSoftInput(input, ShowFlags.Implicit);
+                    (activity.GetSystemService(Context.InputMethodService) as InputMethodManager).ShowSoftInput(input, ShowFlags.Implicit);
                 });
             });
         }
@@ -125,7 +128,7 @@ namespace BraviRia.Fragments
 
             try
             {
-                decimal.TryParse(txtPrcVendedor.Text, NumberStyles.Currency, CultureInfo.InvariantCulture, out prc);
+                prc = decimal.Parse(txtPrcVendedor.Text, NumberStyles.Currency, CultureInfo.InvariantCulture);
             }
             catch
             {
