@@ -83,6 +83,17 @@ namespace Enterprise.Tests
                 var aviso = Assert.Single(t.Datos.Avisos);
                 Assert.Equal("vend1", aviso.Vendedor);
                 Assert.Single(aviso.Documentos);
+
+                // Offline the password is checked against the kept one, which is not kept as typed.
+                using (var db = t.Db())
+                    Assert.DoesNotContain("1234", db.Table<Settings>().First().Password);
+                t.Servidor.StopAsync().GetAwaiter().GetResult();
+                var app = new Android.Consola(typeof(BraviRia.Resource).Assembly, t.Dir);
+                app.Iniciar();
+                app.Ejecutar("type password mala");
+                Assert.Contains("Contraseña incorrecta.", app.Ejecutar("tap sign_in_button"));
+                app.Ejecutar("type password 1234");
+                Assert.Contains("== MainActivity: Inicio ==", app.Ejecutar("tap sign_in_button"));
             }
         }
 

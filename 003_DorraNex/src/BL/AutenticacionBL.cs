@@ -3,6 +3,7 @@ using DorraNex.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using MobileDataModel;
 using MobileDataModel.DTO;
@@ -80,7 +81,7 @@ namespace DorraNex.BL
 
             var set = SettingsBL.GetSettings();
             set.Usuario = usr.Login;
-            set.Password = pwd;
+            set.Password = HashClave(pwd);
             SettingsBL.GuardarSettings(set);
             App.Db.DeleteAll<Usuario>();
             App.Db.Insert(Usuario);
@@ -104,7 +105,7 @@ namespace DorraNex.BL
                 && !string.IsNullOrEmpty(set.Usuario) && !string.IsNullOrEmpty(set.Password)
                 && set.Usuario == usr)
             {
-                if (set.Password != pwd)
+                if (!ClaveCoincide(set.Password, pwd))
                 {
                     return new GenericListCallResult<Usuario>
                     {
@@ -351,6 +352,33 @@ namespace DorraNex.BL
                 App.Db.Rollback();
                 throw new BusinessException(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The password is kept for the offline sign-in as "PBKDF2:salt:hash" (Base64), never as typed.
+        /// </summary>
+        private static string HashClave(string pwd)
+        {
+            byte[] sal = RandomNumberGenerator.GetBytes(16);
+            return "PBKDF2:" + Convert.ToBase64String(sal) + ":" + Convert.ToBase64String(DerivarClave(pwd, sal));
+        }
+
+        /// <summary>
+        /// A password kept as typed by an earlier version is still compared as such; the sign-in
+        /// that follows keeps it hashed.
+        /// </summary>
+        private static bool ClaveCoincide(string guardada, string pwd)
+        {
+            string[] partes = guardada.Split(':');
+            if (partes.Length != 3 || partes[0] != "PBKDF2")
+                return guardada == pwd;
+            byte[] hash = DerivarClave(pwd, Convert.FromBase64String(partes[1]));
+            return CryptographicOperations.FixedTimeEquals(hash, Convert.FromBase64String(partes[2]));
+        }
+
+        private static byte[] DerivarClave(string pwd, byte[] sal)
+        {
+            return Rfc2898DeriveBytes.Pbkdf2(pwd, sal, 100000, HashAlgorithmName.SHA256, 32);
         }
 
         #endregion
