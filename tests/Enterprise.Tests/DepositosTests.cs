@@ -83,7 +83,8 @@ namespace Enterprise.Tests
                 Assert.Contains("toast: Favor capturar o adjuntar foto de la minuta de depósito.", t.Ejecutar("type txtTasa 36.62", "tap imgAceptar"));
                 Assert.Empty(Guardados(t));
 
-                t.Ejecutar("photo " + Path.Combine(t.Dir, "minuta.png"), "tap imgAtach", "tap imgAceptar");
+                Assert.Contains("Ha ocurrido un error al acceder a la galería", t.Ejecutar("photo " + Path.Combine(t.Dir, "falta.png"), "tap imgAtach"));
+                t.Ejecutar("button positive", "photo " + Path.Combine(t.Dir, "minuta.png"), "tap imgAtach", "tap imgAceptar");
                 Assert.Contains("1 Depósitos (100.00)", t.Pantalla);
                 Assert.Single(Guardados(t));
             }

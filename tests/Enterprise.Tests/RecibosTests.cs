@@ -96,7 +96,9 @@ namespace Enterprise.Tests
                 Assert.Contains("Favor capturar o adjuntar foto del cheque.", t.Pantalla);
                 var png = Path.Combine(t.Dir, "cheque.png");
                 File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-                t.Ejecutar("photo " + png, "tap imgCamera", "tap imgAceptar");
+                // A picture the camera cannot hand back is reported, and the form stays open.
+                Assert.Contains("Ha ocurrido un error al acceder a la cámara", t.Ejecutar("photo " + png + ".falta", "tap imgCamera"));
+                t.Ejecutar("button positive", "photo " + png, "tap imgCamera", "tap imgAceptar");
                 Assert.Contains("[TextView txtLabelPago] PAGOS (1)", t.Pantalla);
                 using (var db = t.Db())
                 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Globalization;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.OS;
 using Android.App;
 using Android.Views;
@@ -238,11 +239,11 @@ namespace BraviRia.Fragments
             return view;
         }
 
-        private void ImgAtach_Click(object sender, EventArgs e)
+        private async void ImgAtach_Click(object sender, EventArgs e)
         {
             try
             {
-                PickPhoto();
+                await PickPhoto();
             }
             catch (Exception ex)
             {
@@ -250,11 +251,11 @@ namespace BraviRia.Fragments
             }
         }
 
-        private void ImgCamera_Click(object sender, EventArgs e)
+        private async void ImgCamera_Click(object sender, EventArgs e)
         {
             try
             {
-                TakePhoto();
+                await TakePhoto();
             }
             catch (Exception ex)
             {
@@ -262,7 +263,7 @@ namespace BraviRia.Fragments
             }
         }
 
-        private async void TakePhoto()
+        private async Task TakePhoto()
         {
             await CrossMedia.Current.Initialize();
 
@@ -297,7 +298,7 @@ namespace BraviRia.Fragments
 
         }
 
-        private async void PickPhoto()
+        private async Task PickPhoto()
         {
             await CrossMedia.Current.Initialize();
             var file = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(new PickMediaOptions

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -252,11 +253,11 @@ namespace BraviRia.Fragments
             return view;
         }
 
-        private void ImgAtach_Click(object sender, EventArgs e)
+        private async void ImgAtach_Click(object sender, EventArgs e)
         {
             try
             {
-                PickPhoto();
+                await PickPhoto();
             }
             catch (Exception ex)
             {
@@ -264,11 +265,11 @@ namespace BraviRia.Fragments
             }
         }
 
-        private void ImgCamera_Click(object sender, EventArgs e)
+        private async void ImgCamera_Click(object sender, EventArgs e)
         {
             try
             {
-                TakePhoto();
+                await TakePhoto();
             }
             catch (Exception ex)
             {
@@ -276,11 +277,7 @@ namespace BraviRia.Fragments
             }
         }
 
-        /// <summary>
-        /// async void lets exceptions thrown after the first await skip the try/catch in the click
-        /// handlers, so those handlers only catch failures raised before the await.
-        /// </summary>
-        private async void TakePhoto()
+        private async Task TakePhoto()
         {
             // Initialize camera
             await CrossMedia.Current.Initialize();
@@ -305,7 +302,7 @@ namespace BraviRia.Fragments
             _reciboFP.FP.Imagen = imageAsBytes.ByteArrayToHexString();
         }
 
-        private async void PickPhoto()
+        private async Task PickPhoto()
         {
             // Initialize camera
             await CrossMedia.Current.Initialize();
