@@ -366,6 +366,38 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Job35_PromocionDeProducto_MontoBaseFactorMultipleYSinPremio()
+        {
+            using (var t = Telefono.EnInicio())
+            {
+                // PR2 (10 ibuprofen bring 1 amoxicillin) asks for 2,000 of its base products: 10 ibuprofen (1,400)
+                // and 10 acetaminophen (900) make an order of 2,300, but only 1,400 is of the base.
+                var pr = t.Datos.Promociones[1];
+                (pr.MontoBaseUnico, pr.MontoBaseMinimo) = (true, 2000);
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
+                NuevoPedido(t, 0, (1, 10), (0, 10));
+                Assert.DoesNotContain("PR2", t.Ejecutar("menu action_aplicarPromocion"));
+
+                // With multiple application and no rule that counts the times, it applies once; the
+                // changed promotion is offered after the next sync.
+                (pr.MontoBaseUnico, pr.CantidadMinimaBaseUnica, pr.AplicacionMultiple) = (false, false, true);
+                t.Datos.PromosProdBase.Single(x => x.PromocionId == 2).CantidadMinima = null;
+                t.Ejecutar("back", "menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
+                NuevoPedido(t, 0, (1, 10));
+                t.Ejecutar("menu action_aplicarPromocion", "item listViewPromos 1", "menu menu_aplicar", "button positive");
+                Assert.Contains("[TextView label_det_prom] 1\n", t.Pantalla.Replace("\r", ""));
+
+                // A one-premio promotion with no premio configured is applied without one.
+                t.Datos.PromosProdPremio.Clear();
+                t.Ejecutar("back", "button positive", "menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar");
+                NuevoPedido(t, 0, (1, 10));
+                t.Ejecutar("menu action_aplicarPromocion", "item listViewPromos 1", "menu menu_aplicar", "button positive", "tap tabNotas");
+                Assert.Contains("PROMOCIONES (1)", t.Pantalla);
+                Assert.Equal(2, Tabla<SfaPedidoPromocion>(t).Length);
+            }
+        }
+
+        [Fact]
         public void Job37_ExonerarYAplicarImpuesto()
         {
             using (var t = Telefono.EnInicio())

@@ -277,11 +277,12 @@ namespace DorraNex.BL
                     //se tiene que sumar el subtotal de estos!!!  Sólo valido cuando es "minimo y maximo unicos".
                     if (prom.MontoBaseUnico)
                     {
+                        decimal montoBase = p.Detalles.Where(x => prodsBase.Any(pb => pb.ProductoId == x.Detalle.objProductoID)).Sum(x => x.Detalle.Subtotal);
                         if (prom.MontoBaseMaximo != 0)
                         {
-                            // The range is half-open: subtotal must be at least the minimum and
-                            // below the maximum; a maximum of 0 means no upper bound.
-                            if (p.Pedido.Subtotal < prom.MontoBaseMinimo || p.Pedido.Subtotal >= prom.MontoBaseMaximo)
+                            // The range is half-open: the base products' subtotal must be at least
+                            // the minimum and below the maximum; a maximum of 0 means no upper bound.
+                            if (montoBase < prom.MontoBaseMinimo || montoBase >= prom.MontoBaseMaximo)
                             {
                                 //Descartar esta promocion
                                 continue;
@@ -289,7 +290,7 @@ namespace DorraNex.BL
                         }
                         else
                         {
-                            if (p.Pedido.Subtotal < prom.MontoBaseMinimo)
+                            if (montoBase < prom.MontoBaseMinimo)
                             {
                                 //Descartar esta promocion
                                 continue;
@@ -385,7 +386,7 @@ namespace DorraNex.BL
             //Buscar info de la promo
             string premio = "";
             List<PromocionProdPremioDTO> ppremio = ProductosPremio.Where(x => x.PromocionId == promo.Id).ToList();
-            if (ppremio != null)
+            if (ppremio.Count > 0)
             {
                 if (promo.TipoPromo == "PROD-PROD" ||
                     promo.TipoPromo == "MONTO-PROD")
@@ -399,8 +400,6 @@ namespace DorraNex.BL
                             return;
                         }
 
-                        // Throws ArgumentOutOfRangeException when the promo has no premio rows;
-                        // the null check above never fails because ToList never returns null.
                         PromocionProdPremioDTO pr = ppremio[0];
                         if (promo.ProductosOtorgadosPor == "C")
                         {
@@ -669,8 +668,7 @@ namespace DorraNex.BL
                     || promo.TipoPromo == "PROD-PROD")
                 {
                     // Sentinel for "no limit found yet"; if no rule below yields a positive value,
-                    // the factor stays 999999 and every multiplied premio or discount is scaled by
-                    // it.
+                    // the factor stays 1.
                     int minvalor = 999999;
                     //Primero encontrar los buenos (estos productos son los mismos de los que 
                     //habia identificado al chequear monto minimo y demás.
@@ -705,7 +703,7 @@ namespace DorraNex.BL
                     if (promo.MontoBaseUnico && promo.MontoBaseMinimo > 0)
                     {
                         //revisar cual era el valor minimo
-                        valor = (int)Math.Floor(pedido.Pedido.Subtotal/promo.MontoBaseMinimo);
+                        valor = (int)Math.Floor(pedido.Detalles.Where(x => prodsBase.Any(pb => pb.ProductoId == x.Detalle.objProductoID)).Sum(x => x.Detalle.Subtotal)/promo.MontoBaseMinimo);
                         if (valor < minvalor && valor > 0)
                         {
                             minvalor = valor;
@@ -744,7 +742,8 @@ namespace DorraNex.BL
                     // The factor is the smallest positive quotient across all rules, e.g. 7 units
                     // over a minimum of 2 gives 3, subtotal 500 over 200 gives 2, so the factor is
                     // 2.
-                    factorMultiple = minvalor;
+                    if (minvalor < 999999)
+                        factorMultiple = minvalor;
                 }
             }
 

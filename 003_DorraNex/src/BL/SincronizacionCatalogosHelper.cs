@@ -94,6 +94,7 @@ namespace DorraNex.BL
                 }
             });
             Globals.LimpiarCaches();
+            PromocionesBL.LimpiarCache();
             return Task.FromResult(new SincroMethodResult { Count = tablasDescargadas.Count, Mensage = "Datos transferidos a la estructura definitiva" });
         }
 
