@@ -315,6 +315,14 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoNeto] 4,896.00", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetNC>());
+
+                // A note without a number prints its reference on the receipt.
+                using (var db = t.Db())
+                    db.Execute("update CCNotaCreditoDTO set Numero = ?, Referencia = ?", null, 77);
+                t.Ejecutar("tap tabNCs", "menu mnu_recibo_agregar", "item lvNotasCredito 0", "button positive", "back");
+                Efectivo(t);
+                t.Ejecutar("menu mnu_recibo_enviar", "button positive", "button positive");
+                Assert.Contains("REF77", t.Impreso);
             }
         }
 

@@ -1021,7 +1021,7 @@ namespace DorraNex.ViewModel {
                     lineas.Add("T 7 0 0 " + y + " " + moneda + " " + nc.Monto.ToString("N2"));
                     lineas.Add("LEFT");
                     var numNC = nc.Numero;
-                    if (!string.IsNullOrWhiteSpace(numNC) && nc.ReferenciaNC > 0) {
+                    if (string.IsNullOrWhiteSpace(numNC) && nc.ReferenciaNC > 0) {
                         numNC = "REF" + nc.ReferenciaNC;
                     }
                     lineas.Add("T 7 0 470 " + y + " " + numNC);
@@ -1355,10 +1355,10 @@ namespace DorraNex.ViewModel {
                     part1 += " ".PadRight(9, ' ').Substring(0, 9) + " ";
                     part1 += ("C$ " + nc.Monto.ToString("N2", System.Globalization.CultureInfo.InvariantCulture)).PadLeft(15, ' ').Substring(0, 15) + " ";
                     part1 += " ".PadRight(8, ' ').Substring(0, 8) + " ";
-                    var numRef = nc.Numero;
-                    // A credit note with a number and a positive reference prints REF plus the
-                    // reference instead of the number.
-                    if (!string.IsNullOrWhiteSpace(numRef) && nc.ReferenciaNC > 0) {
+                    var numRef = nc.Numero ?? "";
+                    // A credit note without a number and with a positive reference prints REF plus
+                    // the reference instead.
+                    if (string.IsNullOrWhiteSpace(numRef) && nc.ReferenciaNC > 0) {
                         numRef = "REF" + nc.ReferenciaNC;
                     }
                     if (numRef.Length > 8) {
