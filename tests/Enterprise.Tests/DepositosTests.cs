@@ -62,6 +62,14 @@ namespace Enterprise.Tests
                 t.Ejecutar("type txtMinuta MIN-1", "photo " + Path.Combine(t.Dir, "minuta.png"), "tap imgCamera", "tap imgAceptar");
                 d = Guardados(t).Single(x => x.NumeroMinuta == "MIN-1");
                 Assert.Equal((150.50m, 150.50m), (d.Monto, d.MontoNacional));
+
+                // From dollars to another foreign currency: that currency's rate of today.
+                t.Datos.Catalogos["Moneda"].Add(new MobileDataModel.ValorCatalogo { Id = 3, Codigo = "EUR", Descripcion = "Euros" });
+                t.Datos.Tasas.Add(new MobileDataModel.TasaCambio { CodMoneda = "EUR", Fecha = SelridorServer.Datos.Hoy, Tasa = 40 });
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar", "menu home", "menu nav_depositos",
+                    "menu MenuItemNuevoDeposito", "select spinMoneda 1", "type txtMtoPagar 100", "select spinMoneda 2");
+                Assert.Contains("[EditText txtTasa] \"40.00\"", t.Pantalla);
+                Assert.Contains("[EditText txtMontoPagarNac] \"4,000.00\"", t.Pantalla);
             }
         }
 

@@ -347,6 +347,16 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoTotal] 0.00", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetFormaPago>());
+
+                // From dollars to another foreign currency: that currency's rate of today.
+                t.Datos.Catalogos["Moneda"].Add(new MobileDataModel.ValorCatalogo { Id = 3, Codigo = "EUR", Descripcion = "Euros" });
+                t.Datos.Tasas.Add(new MobileDataModel.TasaCambio { CodMoneda = "EUR", Fecha = SelridorServer.Datos.Hoy, Tasa = 40 });
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar", "menu home", "menu nav_recibos", "menu menu_add",
+                    "tap layNombreCliente", "item VClientes_ListView 0");
+                Factura(t, 0, "1000");
+                t.Ejecutar("tap tabPago", "menu mnu_recibo_agregar", "select spinMoneda 1", "select spinMoneda 2");
+                Assert.Contains("[EditText txtTasa] \"40.00\"", t.Pantalla);
+                Assert.Contains("[EditText txtMtoPagar] \"25.00\"", t.Pantalla);
             }
         }
 

@@ -345,6 +345,9 @@ namespace BraviRia.Fragments
             // Globals.Monedas.
             string valor = (string)e.Parent.GetItemAtPosition(e.Position);
             var m = Globals.Monedas.ToList().Where(x => x.Value.Descripcion == valor).FirstOrDefault().Value;
+            // Another currency takes its own rate of today, not the previous currency's.
+            if (_deposito.Moneda.Codigo != m.Codigo)
+                _deposito.Deposito.TasaCambio = 0;
 
             _deposito.Moneda = m;
             _deposito.Deposito.objMonedaID = m.Id;

@@ -344,8 +344,8 @@ namespace BraviRia.Fragments
 
         /// <summary>
         /// A currency change works out the rate and amounts again. Switching to COR forces rate 1
-        /// and resets both amounts to the full remaining balance. A foreign currency with no real
-        /// rate yet (0 or 1) takes today's rate and converts the balance.
+        /// and resets both amounts to the full remaining balance. A foreign currency takes today's
+        /// rate and converts the balance.
         /// </summary>
         private void SpinMoneda_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
@@ -353,6 +353,8 @@ namespace BraviRia.Fragments
             var moneda = Globals.Monedas.ToList().Where(x => x.Value.Descripcion == valor).FirstOrDefault().Value;
             if (_cargando || moneda.Codigo == _reciboFP.FP.CodMoneda)
                 return;
+            // Another currency takes its own rate of today, not the previous currency's.
+            _reciboFP.FP.TasaCambio = 0;
 
             _reciboFP.FP.CodMoneda = moneda.Codigo;
             _reciboFP.FP.DescMoneda = moneda.Descripcion;
