@@ -96,7 +96,9 @@ namespace Enterprise.Tests
                 Assert.Contains("Favor capturar o adjuntar foto del cheque.", t.Pantalla);
                 var png = Path.Combine(t.Dir, "cheque.png");
                 File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
-                t.Ejecutar("photo " + png, "tap imgCamera", "tap imgAceptar");
+                // A picture the camera cannot hand back is reported, and the form stays open.
+                Assert.Contains("Ha ocurrido un error al acceder a la cámara", t.Ejecutar("photo " + png + ".falta", "tap imgCamera"));
+                t.Ejecutar("button positive", "photo " + png, "tap imgCamera", "tap imgAceptar");
                 Assert.Contains("[TextView txtLabelPago] PAGOS (1)", t.Pantalla);
                 using (var db = t.Db())
                 {
@@ -313,6 +315,14 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoNeto] 4,896.00", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetNC>());
+
+                // A note without a number prints its reference on the receipt.
+                using (var db = t.Db())
+                    db.Execute("update CCNotaCreditoDTO set Numero = ?, Referencia = ?", null, 77);
+                t.Ejecutar("tap tabNCs", "menu mnu_recibo_agregar", "item lvNotasCredito 0", "button positive", "back");
+                Efectivo(t);
+                t.Ejecutar("menu mnu_recibo_enviar", "button positive", "button positive");
+                Assert.Contains("REF77", t.Impreso);
             }
         }
 
@@ -337,6 +347,16 @@ namespace Enterprise.Tests
                 Assert.Contains("[TextView tvMtoTotal] 0.00", t.Pantalla);
                 using (var db = t.Db())
                     Assert.Empty(db.Table<SccReciboDetFormaPago>());
+
+                // From dollars to another foreign currency: that currency's rate of today.
+                t.Datos.Catalogos["Moneda"].Add(new MobileDataModel.ValorCatalogo { Id = 3, Codigo = "EUR", Descripcion = "Euros" });
+                t.Datos.Tasas.Add(new MobileDataModel.TasaCambio { CodMoneda = "EUR", Fecha = SelridorServer.Datos.Hoy, Tasa = 40 });
+                t.Ejecutar("menu home", "menu nav_sincronizacion", "tap cmdSyncEjecutar", "menu home", "menu nav_recibos", "menu menu_add",
+                    "tap layNombreCliente", "item VClientes_ListView 0");
+                Factura(t, 0, "1000");
+                t.Ejecutar("tap tabPago", "menu mnu_recibo_agregar", "select spinMoneda 1", "select spinMoneda 2");
+                Assert.Contains("[EditText txtTasa] \"40.00\"", t.Pantalla);
+                Assert.Contains("[EditText txtMtoPagar] \"25.00\"", t.Pantalla);
             }
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Globalization;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.OS;
 using Android.App;
 using Android.Views;
@@ -238,11 +239,11 @@ namespace BraviRia.Fragments
             return view;
         }
 
-        private void ImgAtach_Click(object sender, EventArgs e)
+        private async void ImgAtach_Click(object sender, EventArgs e)
         {
             try
             {
-                PickPhoto();
+                await PickPhoto();
             }
             catch (Exception ex)
             {
@@ -250,11 +251,11 @@ namespace BraviRia.Fragments
             }
         }
 
-        private void ImgCamera_Click(object sender, EventArgs e)
+        private async void ImgCamera_Click(object sender, EventArgs e)
         {
             try
             {
-                TakePhoto();
+                await TakePhoto();
             }
             catch (Exception ex)
             {
@@ -262,7 +263,7 @@ namespace BraviRia.Fragments
             }
         }
 
-        private async void TakePhoto()
+        private async Task TakePhoto()
         {
             await CrossMedia.Current.Initialize();
 
@@ -297,7 +298,7 @@ namespace BraviRia.Fragments
 
         }
 
-        private async void PickPhoto()
+        private async Task PickPhoto()
         {
             await CrossMedia.Current.Initialize();
             var file = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
@@ -344,6 +345,9 @@ namespace BraviRia.Fragments
             // Globals.Monedas.
             string valor = (string)e.Parent.GetItemAtPosition(e.Position);
             var m = Globals.Monedas.ToList().Where(x => x.Value.Descripcion == valor).FirstOrDefault().Value;
+            // Another currency takes its own rate of today, not the previous currency's.
+            if (_deposito.Moneda.Codigo != m.Codigo)
+                _deposito.Deposito.TasaCambio = 0;
 
             _deposito.Moneda = m;
             _deposito.Deposito.objMonedaID = m.Id;
